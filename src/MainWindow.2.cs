@@ -89,6 +89,26 @@ namespace PSTConverterWizard {
         private System.Windows.Forms.ContextMenuStrip Listviewcontextmenustrip;
         private System.Windows.Forms.FolderBrowserDialog Folderchoosedialog;
         private System.Windows.Forms.OpenFileDialog Choosefile;
+        private System.ComponentModel.IContainer components;
+        private System.Windows.Forms.TabControl wizardTabs;
+        private System.Windows.Forms.Button actionButton;
+        private System.Windows.Forms.CheckBox createSubfolderCheckBox;
+        private System.Windows.Forms.ComboBox formatCombo;
+        private System.Windows.Forms.CheckBox desktopCheckBox;
+        private System.Windows.Forms.ComboBox sourceCombo;
+        private System.Windows.Forms.TextBox nameTextBox;
+        private System.Windows.Forms.TextBox extraTextBox;
+        private System.Windows.Forms.Button runButton;
+        private System.Windows.Forms.ComboBox destinationCombo;
+        private System.Windows.Forms.ProgressBar conversionProgress;
+        private System.Windows.Forms.GroupBox optionsGroup;
+        private System.Windows.Forms.Button loadButton;
+        private System.Windows.Forms.Label statusLabel;
+        private System.Windows.Forms.TextBox folderPathBox;
+        private System.Windows.Forms.TreeView folderTree;
+        private System.ComponentModel.BackgroundWorker scanWorker;
+        private System.ComponentModel.BackgroundWorker treeWorker;
+        private System.Windows.Forms.OpenFileDialog fileDialog;
 
         /// <summary>
         /// Creates every control, suspends layout on each container, assigns properties and

@@ -24,37 +24,37 @@ namespace PSTConverterWizard
 
         }
 
-        private void btnSourceDirectory_Click(object sender, EventArgs e)
+        private void OnBrowseClick(object sender, EventArgs e)
         {
 
             try
             {
-                c08836600090ca2436543bfb259bbd417.Clear();
+                srcMboxFiles.Clear();
 
                 FolderSelectDialog fsd0 = new FolderSelectDialog();
 
                 if (fsd0.ShowDialog(Handle))
                 {
-                    c74b5d43d84eaea32766b19919e47cb42.Text = fsd0.FileName;
-                    c766f5c71db5a3ef166860263c4061dd5 = false;
+                    folderPathBox.Text = fsd0.FileName;
+                    filesChosen = false;
                     strSourceDirectory = fsd0.FileName;
                 }
 
             }
             catch
             {
-                c3686aad88d281359b69de913c0b1850d.Visible = false;
+                optionsGroup.Visible = false;
             }
         }
 
 
 
 
-        private void control1_Event(object sender, EventArgs e)
+        private void Tabcontrol1_SelectedIndexChanged(object sender, EventArgs e)
         {
 
         }
-        private void tvFolders_AfterCheck(object sender, TreeViewEventArgs e)
+        private void treeview_aftercheck(object sender, TreeViewEventArgs e)
         {
             e.Node.ExpandAll();
 
@@ -72,7 +72,7 @@ namespace PSTConverterWizard
             }
         }
 
-        private void tvFolders_DrawNode(object sender, DrawTreeNodeEventArgs e)
+        private void treeview_drawnode(object sender, DrawTreeNodeEventArgs e)
         {
             if (e.Node.Level == 0)
             {
@@ -97,7 +97,7 @@ namespace PSTConverterWizard
 
 
 
-        private void control2_Event(object sender, EventArgs e)
+        private void Tabpageabout_Clicked(object sender, EventArgs e)
         {
 
         }
@@ -106,54 +106,54 @@ namespace PSTConverterWizard
 
 
 
-        private void control3_Event(object sender, EventArgs e)
+        private void Tabpagefiles_Clicked(object sender, EventArgs e)
         {
 
         }
 
 
-        private void control4_Event(object sender, EventArgs e)
+        private void addfiles_click(object sender, EventArgs e)
         {
 
         }
-        private void control5_Event(object sender, EventArgs e)
+        private void addfolder_click(object sender, EventArgs e)
         {
 
         }
-        private void control6_Event(object sender, EventArgs e)
-        {
-
-        }
-
-
-        private void control7_Event(object sender, EventArgs e)
-        {
-
-
-        }
-
-        private void panel1_Paint(object sender, PaintEventArgs e)
-        {
-
-        }
-
-        private void control8_Event(object sender, EventArgs e)
+        private void label18_Click(object sender, EventArgs e)
         {
 
         }
 
 
-        private void control9_Event(object sender, EventArgs e)
+        private void label19_Click(object sender, EventArgs e)
+        {
+
+
+        }
+
+        private void Panel14_Paint(object sender, PaintEventArgs e)
         {
 
         }
 
-        private void panel2_Paint(object sender, PaintEventArgs e)
+        private void label1_Clicked(object sender, EventArgs e)
         {
 
         }
 
-        private void control10_Event(object sender, EventArgs e)
+
+        private void label20_Click(object sender, EventArgs e)
+        {
+
+        }
+
+        private void Panel15_Paint(object sender, PaintEventArgs e)
+        {
+
+        }
+
+        private void label22_Clicked(object sender, EventArgs e)
         {
 
         }
@@ -163,92 +163,92 @@ namespace PSTConverterWizard
 
         }
 
-        private void panel4_Paint(object sender, PaintEventArgs e)
+        private void Panel16_Paint(object sender, PaintEventArgs e)
         {
 
         }
 
-        private void panel5_Paint(object sender, PaintEventArgs e)
+        private void Panel17_Paint(object sender, PaintEventArgs e)
         {
-        }
-
-
-
-
-        private void control11_Event(object sender, EventArgs e)
-        {
-
-        }
-
-        private void panel6_Paint(object sender, PaintEventArgs e)
-        {
-
-        }
-
-        private void control1_CancelEvent(object sender, CancelEventArgs e)
-        {
-
-        }
-
-
-
-        private void control12_Event(object sender, EventArgs e)
-        {
-
-        }
-
-        private void control13_Event(object sender, EventArgs e)
-        {
-
-        }
-
-        private void control14_Event(object sender, EventArgs e)
-        {
-
-        }
-
-        private void control15_Event(object sender, EventArgs e)
-        {
-
-
         }
 
 
 
 
-        private void control16_Event(object sender, EventArgs e)
+        private void label4_Clicked(object sender, EventArgs e)
+        {
+
+        }
+
+        private void Panelheader_Paint(object sender, PaintEventArgs e)
+        {
+
+        }
+
+        private void contextmenustrip_opening(object sender, CancelEventArgs e)
         {
 
         }
 
 
 
-        private void panel7_Paint(object sender, PaintEventArgs e)
+        private void label7_Click(object sender, EventArgs e)
         {
 
         }
 
-        private void control17_Event(object sender, EventArgs e)
+        private void lbloptionlist_textchanged(object sender, EventArgs e)
         {
 
         }
 
-        private void control18_Event(object sender, EventArgs e)
+        private void removeallitmes_click(object sender, EventArgs e)
         {
 
         }
 
-        private void control19_Event(object sender, EventArgs e)
+        private void removeselected_click(object sender, EventArgs e)
+        {
+
+
+        }
+
+
+
+
+        private void selectall_items(object sender, EventArgs e)
         {
 
         }
 
-        private void control20_Event(object sender, EventArgs e)
+
+
+        private void Panelmain_Paint(object sender, PaintEventArgs e)
         {
 
         }
 
-        private void control21_Event(object sender, EventArgs e)
+        private void separator1_click(object sender, EventArgs e)
+        {
+
+        }
+
+        private void separator2_click(object sender, EventArgs e)
+        {
+
+        }
+
+        private void separator3_click(object sender, EventArgs e)
+        {
+
+        }
+
+        private void unselectall_items(object sender, EventArgs e)
+        {
+
+        }
+
+        private void OnIdleEvent(object sender, EventArgs e)
         {
 
         }
@@ -264,23 +264,23 @@ namespace PSTConverterWizard
         }
 
 
-        private void linkLabel4_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void PST_Clicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(7398)));
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(LocalizedStrings.StringTable.GetString(7398)));
 
         }
 
-        private void linkLabel5_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void RelatedUrl_Click(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            System.Diagnostics.Process p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8515)));
+            System.Diagnostics.Process p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(LocalizedStrings.StringTable.GetString(8515)));
 
         }
 
 
-        private void linkLabel6_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void PSTtoVcards_Click(object sender, LinkLabelLinkClickedEventArgs e)
         {
 
-            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2719)));
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(LocalizedStrings.StringTable.GetString(2719)));
         }
 
 
@@ -294,159 +294,159 @@ namespace PSTConverterWizard
 
 
 
-        private void comboBoxOutputFormat_SelectedIndexChanged(object sender, EventArgs e)
+        private void ftype_selchanged(object sender, EventArgs e)
         {
             // Clear the content in text box
-            c3372450a2779d60dccf3962bdb420374.Text = "";
+            outputPathBox.Text = "";
 
-            cf2f0be3846e953e27808c57165d5a609.Enabled = true;
-            c78ca372a467e3451c04b51ebdb55478b.Checked = false;
+            runButton.Enabled = true;
+            desktopCheckBox.Checked = false;
 
-            cb85e20875fd752b9a086036ebca0a429 = c6798e01e18fcde6e61a86a3ec8b164cf.SelectedIndex;
+            operationMode = destinationCombo.SelectedIndex;
 
-            if (cb85e20875fd752b9a086036ebca0a429 == 4)
+            if (operationMode == 4)
             {
-                c144c03d471ecdc45ab6e4b24bc55a544.Visible = true;
-                c3372450a2779d60dccf3962bdb420374.Visible = true;
-                cf2f0be3846e953e27808c57165d5a609.Visible = true;
-                cf358464b17ffb3909a085692a45165d1.Visible = false;
-                c7b8857b97b0ee3a3ed14153cb5f3ff14.Visible = false;
-                c40e5fa3a0a5160cb145ea41dc83ee31f.Visible = false;
-                ca2eaf95a84816ea85477826ddd7b30e7.Visible = false;
-                c78ca372a467e3451c04b51ebdb55478b.Visible = false;
-                c3037233f9825316c32b8b80a00a510ab.Enabled = false;
+                Lblftitle.Visible = true;
+                outputPathBox.Visible = true;
+                runButton.Visible = true;
+                Lblexportmode.Visible = false;
+                nameTextBox.Visible = false;
+                Lblsrc.Visible = false;
+                extraTextBox.Visible = false;
+                desktopCheckBox.Visible = false;
+                sourceCombo.Enabled = false;
 
-                c3372450a2779d60dccf3962bdb420374.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                outputPathBox.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
-                cd0d88bcc26b207c1fdcedf25299e4f39.InitialDirectory = c3372450a2779d60dccf3962bdb420374.Text;
+                saveDialog.InitialDirectory = outputPathBox.Text;
 
-                cd82265823433df47ed3ba7022e9f1095 = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2376);
-                cd0d88bcc26b207c1fdcedf25299e4f39.Filter = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8360);
+                lastStatus = LocalizedStrings.StringTable.GetString(2376);
+                saveDialog.Filter = LocalizedStrings.StringTable.GetString(8360);
 
                 var now = DateTime.Now;
 
-                var dtString = now.ToString(A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2062));
+                var dtString = now.ToString(LocalizedStrings.StringTable.GetString(2062));
 
-                var converted = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8574) + dtString;
+                var converted = LocalizedStrings.StringTable.GetString(8574) + dtString;
 
-                cd0d88bcc26b207c1fdcedf25299e4f39.FileName = converted;
+                saveDialog.FileName = converted;
 
-                c3372450a2779d60dccf3962bdb420374.Text = c3372450a2779d60dccf3962bdb420374.Text +
-                    A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2133) + converted +
-                    A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8597);
+                outputPathBox.Text = outputPathBox.Text +
+                    LocalizedStrings.StringTable.GetString(2133) + converted +
+                    LocalizedStrings.StringTable.GetString(8597);
 
-                c81134db5d6528c17519cacbe17b3953d.Enabled = true;
-                ca741d08f3f33612ec44b5bd5534623e8.Enabled = true;
-                ccaaabbaa79c1d4ab9d5b9fe3bff12dd3.Enabled = true;
-                cfd878ba55c6b405e067e29ae73f58cb0.Enabled = false;
+                splitBySizeCheckBox.Enabled = true;
+                enableFormatCheck.Enabled = true;
+                formatCombo.Enabled = true;
+                createSubfolderCheckBox.Enabled = false;
                 return;
             }
 
-            cfd878ba55c6b405e067e29ae73f58cb0.Enabled = true;
+            createSubfolderCheckBox.Enabled = true;
 
-            c81134db5d6528c17519cacbe17b3953d.Enabled = false;
-            ca741d08f3f33612ec44b5bd5534623e8.Enabled = false;
-            ccaaabbaa79c1d4ab9d5b9fe3bff12dd3.Enabled = false;
+            splitBySizeCheckBox.Enabled = false;
+            enableFormatCheck.Enabled = false;
+            formatCombo.Enabled = false;
 
-            if (cb85e20875fd752b9a086036ebca0a429 == 15 || cb85e20875fd752b9a086036ebca0a429 == 19 || cb85e20875fd752b9a086036ebca0a429 == 21)
+            if (operationMode == 15 || operationMode == 19 || operationMode == 21)
             {
-                if (cb85e20875fd752b9a086036ebca0a429 == 15) cf358464b17ffb3909a085692a45165d1.Text = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8606);
-                else if (cb85e20875fd752b9a086036ebca0a429 == 19) cf358464b17ffb3909a085692a45165d1.Text = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(4324);
-                else if (cb85e20875fd752b9a086036ebca0a429 == 21) cf358464b17ffb3909a085692a45165d1.Text = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8651);
+                if (operationMode == 15) Lblexportmode.Text = LocalizedStrings.StringTable.GetString(8606);
+                else if (operationMode == 19) Lblexportmode.Text = LocalizedStrings.StringTable.GetString(4324);
+                else if (operationMode == 21) Lblexportmode.Text = LocalizedStrings.StringTable.GetString(8651);
 
-                cd82265823433df47ed3ba7022e9f1095 = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2095);
+                lastStatus = LocalizedStrings.StringTable.GetString(2095);
 
-                c78ca372a467e3451c04b51ebdb55478b.Visible = false;
-                c3037233f9825316c32b8b80a00a510ab.Enabled = false;
+                desktopCheckBox.Visible = false;
+                sourceCombo.Enabled = false;
 
 
-                c144c03d471ecdc45ab6e4b24bc55a544.Visible = false;
-                c3372450a2779d60dccf3962bdb420374.Visible = false;
-                cf2f0be3846e953e27808c57165d5a609.Visible = false;
-                cf358464b17ffb3909a085692a45165d1.Visible = true;
-                c7b8857b97b0ee3a3ed14153cb5f3ff14.Visible = true;
-                c40e5fa3a0a5160cb145ea41dc83ee31f.Visible = true;
-                ca2eaf95a84816ea85477826ddd7b30e7.Visible = true;
+                Lblftitle.Visible = false;
+                outputPathBox.Visible = false;
+                runButton.Visible = false;
+                Lblexportmode.Visible = true;
+                nameTextBox.Visible = true;
+                Lblsrc.Visible = true;
+                extraTextBox.Visible = true;
                 var now = DateTime.Now;
 
-                var dtString = now.ToString(A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2062));
+                var dtString = now.ToString(LocalizedStrings.StringTable.GetString(2062));
 
-                c3372450a2779d60dccf3962bdb420374.Text = dtString;
-                cfd878ba55c6b405e067e29ae73f58cb0.Enabled = false;
+                outputPathBox.Text = dtString;
+                createSubfolderCheckBox.Enabled = false;
                 return;
             }
 
-            if (cb85e20875fd752b9a086036ebca0a429 == 16)
+            if (operationMode == 16)
             {
-                c144c03d471ecdc45ab6e4b24bc55a544.Visible = true;
-                c3372450a2779d60dccf3962bdb420374.Visible = true;
-                cf2f0be3846e953e27808c57165d5a609.Visible = true;
-                cf358464b17ffb3909a085692a45165d1.Visible = false;
-                c7b8857b97b0ee3a3ed14153cb5f3ff14.Visible = false;
-                c40e5fa3a0a5160cb145ea41dc83ee31f.Visible = false;
-                ca2eaf95a84816ea85477826ddd7b30e7.Visible = false;
-                c78ca372a467e3451c04b51ebdb55478b.Visible = false;
-                c3037233f9825316c32b8b80a00a510ab.Enabled = false;
+                Lblftitle.Visible = true;
+                outputPathBox.Visible = true;
+                runButton.Visible = true;
+                Lblexportmode.Visible = false;
+                nameTextBox.Visible = false;
+                Lblsrc.Visible = false;
+                extraTextBox.Visible = false;
+                desktopCheckBox.Visible = false;
+                sourceCombo.Enabled = false;
 
-                c3372450a2779d60dccf3962bdb420374.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                outputPathBox.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
-                cd0d88bcc26b207c1fdcedf25299e4f39.InitialDirectory = c3372450a2779d60dccf3962bdb420374.Text;
+                saveDialog.InitialDirectory = outputPathBox.Text;
 
-                cd82265823433df47ed3ba7022e9f1095 = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2376);
+                lastStatus = LocalizedStrings.StringTable.GetString(2376);
 
                 var now = DateTime.Now;
 
-                var dtString = now.ToString(A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2062));
+                var dtString = now.ToString(LocalizedStrings.StringTable.GetString(2062));
 
-                var converted = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8574) + dtString;
+                var converted = LocalizedStrings.StringTable.GetString(8574) + dtString;
 
-                cd0d88bcc26b207c1fdcedf25299e4f39.FileName = converted;
+                saveDialog.FileName = converted;
 
-                cd0d88bcc26b207c1fdcedf25299e4f39.Filter = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8700);
+                saveDialog.Filter = LocalizedStrings.StringTable.GetString(8700);
 
-                c3372450a2779d60dccf3962bdb420374.Text = c3372450a2779d60dccf3962bdb420374.Text +
-                    A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2133) + converted +
-                    A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8731);
+                outputPathBox.Text = outputPathBox.Text +
+                    LocalizedStrings.StringTable.GetString(2133) + converted +
+                    LocalizedStrings.StringTable.GetString(8731);
 
 
-                cfd878ba55c6b405e067e29ae73f58cb0.Enabled = false;
+                createSubfolderCheckBox.Enabled = false;
                 return;
             }
 
-            c3037233f9825316c32b8b80a00a510ab.Enabled = true;
+            sourceCombo.Enabled = true;
 
-            c144c03d471ecdc45ab6e4b24bc55a544.Visible = true;
-            c3372450a2779d60dccf3962bdb420374.Visible = true;
-            cf2f0be3846e953e27808c57165d5a609.Visible = true;
-            cf358464b17ffb3909a085692a45165d1.Visible = false;
-            c7b8857b97b0ee3a3ed14153cb5f3ff14.Visible = false;
-            c40e5fa3a0a5160cb145ea41dc83ee31f.Visible = false;
-            ca2eaf95a84816ea85477826ddd7b30e7.Visible = false;
+            Lblftitle.Visible = true;
+            outputPathBox.Visible = true;
+            runButton.Visible = true;
+            Lblexportmode.Visible = false;
+            nameTextBox.Visible = false;
+            Lblsrc.Visible = false;
+            extraTextBox.Visible = false;
 
-            if (cb85e20875fd752b9a086036ebca0a429 == 18)
+            if (operationMode == 18)
             {
-                cfd878ba55c6b405e067e29ae73f58cb0.Enabled = false;
+                createSubfolderCheckBox.Enabled = false;
 
-                c78ca372a467e3451c04b51ebdb55478b.Visible = false;
-                c7dec54145e855cbd63d7fd0429ebb942 = false;
+                desktopCheckBox.Visible = false;
+                processingAllowed = false;
 
-                cf2f0be3846e953e27808c57165d5a609.Visible = false;
-                c3037233f9825316c32b8b80a00a510ab.Enabled = false;
+                runButton.Visible = false;
+                sourceCombo.Enabled = false;
 
                 var WinDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
-                WinDir += A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8740);
+                WinDir += LocalizedStrings.StringTable.GetString(8740);
 
                 if (Directory.Exists(WinDir) == false)
                 {
 
-                    var ss = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2160);
+                    var ss = LocalizedStrings.StringTable.GetString(2160);
                     var buttons = MessageBoxButtons.OK;
-                    DialogResult result = MessageBox.Show(ss, c4e761ee157bef7935ca7ac1285056997, buttons, MessageBoxIcon.Warning);
+                    DialogResult result = MessageBox.Show(ss, appCaption, buttons, MessageBoxIcon.Warning);
                     return;
                 }
 
-                cd82265823433df47ed3ba7022e9f1095 = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2095);
+                lastStatus = LocalizedStrings.StringTable.GetString(2095);
 
                 DirectoryInfo dirInfo = new DirectoryInfo(WinDir);
 
@@ -454,7 +454,7 @@ namespace PSTConverterWizard
 
                 foreach (DirectoryInfo di in dirInfo.EnumerateDirectories())
                 {
-                    if (di.Name.EndsWith(A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8783)))
+                    if (di.Name.EndsWith(LocalizedStrings.StringTable.GetString(8783)))
                     {
                         psCompleteLotusPath = di.FullName;
                         break;
@@ -463,76 +463,76 @@ namespace PSTConverterWizard
 
                 if (psCompleteLotusPath.Length > 0)
                 {
-                    c7dec54145e855cbd63d7fd0429ebb942 = true;
+                    processingAllowed = true;
 
 
-                    psCompleteLotusPath += A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8800);
-                    c0d94c14b68e8b8b3c2dbc12bafbca74a = psCompleteLotusPath;
-                    c3372450a2779d60dccf3962bdb420374.Text = c0d94c14b68e8b8b3c2dbc12bafbca74a;
+                    psCompleteLotusPath += LocalizedStrings.StringTable.GetString(8800);
+                    outputRoot = psCompleteLotusPath;
+                    outputPathBox.Text = outputRoot;
                 }
                 else
                 {
-                    var ss = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(8839);
+                    var ss = LocalizedStrings.StringTable.GetString(8839);
                     var buttons = MessageBoxButtons.OK;
-                    DialogResult result = MessageBox.Show(ss, c4e761ee157bef7935ca7ac1285056997, buttons, MessageBoxIcon.Warning);
+                    DialogResult result = MessageBox.Show(ss, appCaption, buttons, MessageBoxIcon.Warning);
                 }
 
 
                 return;
             }
 
-            if (cb85e20875fd752b9a086036ebca0a429 == 6 || cb85e20875fd752b9a086036ebca0a429 == 12 || cb85e20875fd752b9a086036ebca0a429 == 13 || cb85e20875fd752b9a086036ebca0a429 == 14 || cb85e20875fd752b9a086036ebca0a429 == 17)
+            if (operationMode == 6 || operationMode == 12 || operationMode == 13 || operationMode == 14 || operationMode == 17)
             {
-                c3037233f9825316c32b8b80a00a510ab.Enabled = false;
+                sourceCombo.Enabled = false;
 
-                c78ca372a467e3451c04b51ebdb55478b.Visible = false;
+                desktopCheckBox.Visible = false;
             }
             else
             {
-                c3037233f9825316c32b8b80a00a510ab.Enabled = true;
+                sourceCombo.Enabled = true;
 
-                c78ca372a467e3451c04b51ebdb55478b.Visible = true;
+                desktopCheckBox.Visible = true;
             }
 
 
-            if (cb85e20875fd752b9a086036ebca0a429 == 20)
-                c78ca372a467e3451c04b51ebdb55478b.Visible = false;
+            if (operationMode == 20)
+                desktopCheckBox.Visible = false;
 
-            if (c78ca372a467e3451c04b51ebdb55478b.Checked == true)
+            if (desktopCheckBox.Checked == true)
             {
                 int iLastBackSlashInUploadPath = strSourceDirectory.ToString().LastIndexOf('\\');
 
                 if (iLastBackSlashInUploadPath != -1)
                 {
-                    c3372450a2779d60dccf3962bdb420374.Text = strSourceDirectory.Substring(0, iLastBackSlashInUploadPath);
+                    outputPathBox.Text = strSourceDirectory.Substring(0, iLastBackSlashInUploadPath);
                 }
-                else c3372450a2779d60dccf3962bdb420374.Text = strSourceDirectory;
+                else outputPathBox.Text = strSourceDirectory;
 
-                cd82265823433df47ed3ba7022e9f1095 = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2095);
-                cf2f0be3846e953e27808c57165d5a609.Enabled = false;
+                lastStatus = LocalizedStrings.StringTable.GetString(2095);
+                runButton.Enabled = false;
             }
             else
             {
                 var now = DateTime.Now;
 
-                var dtString = now.ToString(A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2062));
+                var dtString = now.ToString(LocalizedStrings.StringTable.GetString(2062));
 
 
                 string strDesktop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
-                strDesktop += A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(9007) + dtString;
+                strDesktop += LocalizedStrings.StringTable.GetString(9007) + dtString;
 
-                c3372450a2779d60dccf3962bdb420374.Text = strDesktop;
-                cd82265823433df47ed3ba7022e9f1095 = A.c5176883a3a718efb5f7bfd07dd257470.c5ed93e3ffecfb9d3844cd3d8d399ee98(2095);
+                outputPathBox.Text = strDesktop;
+                lastStatus = LocalizedStrings.StringTable.GetString(2095);
             }
 
         }
 
 
-        private void comboBoxPstVersion_SelectedIndexChanged(object sender, EventArgs e)
+        private void cmbpst_selectchanged(object sender, EventArgs e)
         {
 
-            c1c86cdbaf3f5703672ec92a198eba6f9 = c3037233f9825316c32b8b80a00a510ab.SelectedIndex;
+            fileNamePattern = sourceCombo.SelectedIndex;
         }
     }
 }

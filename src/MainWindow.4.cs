@@ -244,7 +244,7 @@ namespace PSTConverterWizard
 
                     }
 
-                    SaveChanges();
+                    resetStatus();
                     TopMostMessageBox.Show(strmsg, appCaption);
                     
                     if (showCompletionNotice == true)
@@ -278,7 +278,7 @@ namespace PSTConverterWizard
                 // is shown to the user, and then SaveChanges still runs.
                 DialogResult msgBox = System.Windows.Forms.MessageBox.Show(exp.Message);
                 
-                SaveChanges();
+                resetStatus();
             }
             
         }

@@ -45,7 +45,7 @@ namespace PSTConverterWizard
                 string sFolderDisplayName = folderInfo.DisplayName;
                 if (sFolderDisplayName.Length == 0)
                 {
-                    sFolderDisplayName = Program.RM.GetString("Tree	17");
+                    sFolderDisplayName = LocalizedStrings.StringTable.GetString(13932);
                 }
                 if (strCurrentFolder.Length > 0)
                     strCurrentFolder += '\\';
@@ -59,7 +59,7 @@ namespace PSTConverterWizard
                 }
                 strCurrentFolderLabel = sLabelFileName;
 
-                string sSubFolderCount = sFolderDisplayName + Program.RM.GetString("TreeLP	2") + folderInfo.ContentCount + Program.RM.GetString("TreeLP	3");
+                string sSubFolderCount = sFolderDisplayName + LocalizedStrings.StringTable.GetString(13941) + folderInfo.ContentCount + LocalizedStrings.StringTable.GetString(13946);
 
                 strTreePath = strTreePath + '\\' + sSubFolderCount;
 
@@ -81,11 +81,11 @@ namespace PSTConverterWizard
                 if (iSavingType == 0)
                 {
                     if (bIsMatchingSelectedTreeFolder)
-                        if (bCreatePstNew == true)
+                        if (sizeLimitReached == true)
                         {
                             try
                             {
-                                folderInfo_Write = global_folderInfo_Write;
+                                folderInfo_Write = lastWrittenFolder;
 
                                 string sStringLast = string.Empty;
                                 int index1 = strCurrentFolder.LastIndexOf(Program.RM.GetString("TreeLP	8"));
@@ -190,14 +190,14 @@ namespace PSTConverterWizard
                             else if (folderInfo.ContainerClass == "IPF.Appointment")
                             {
                                 string sFolderName_O365 = sStringLast.Replace("\\", "_");
-                                string strEntireFolderName_O365 = sOffice365FolderPrefix + "_" + sFolderName_O365;
-                                office365_Folder = Client.CreateFolder(global_parentOffice365Folder.RootUri, strEntireFolderName_O365, null, "IPF.Appointment");
+                                string strEntireFolderName_O365 = currentFileName + "_" + sFolderName_O365;
+                                office365_Folder = Client.CreateFolder(exchangeTargetFolder.RootUri, strEntireFolderName_O365, null, "IPF.Appointment");
                             }
                             else
                             {
                                 string sFolderName_O365 = sStringLast.Replace("\\", "_");
-                                string strEntireFolderName_O365 = sOffice365FolderPrefix + "_" + sFolderName_O365;
-                                office365_Folder = Client.CreateFolder(global_parentOffice365Folder.RootUri, strEntireFolderName_O365);
+                                string strEntireFolderName_O365 = currentFileName + "_" + sFolderName_O365;
+                                office365_Folder = Client.CreateFolder(exchangeTargetFolder.RootUri, strEntireFolderName_O365);
                             }
 
                         }
@@ -211,11 +211,11 @@ namespace PSTConverterWizard
                 {
                     sFolderDisplayName = sFolderDisplayName.Trim();
                     folderPath = folderPath + "\\" + sFolderDisplayName;
-                    clientImap = global_clientImap;
+                    clientImap = activeImapClient;
 
                     while (true)
                     {
-                        if (b_iSavingStatus_Cancelled)
+                        if (isCancelled)
                             break;
 
                         try
@@ -230,10 +230,10 @@ namespace PSTConverterWizard
                         {
                             string message = "Sorry, an error occurred";
                             var buttons = MessageBoxButtons.AbortRetryIgnore;
-                            var result = TopMostMessageBox.Show(message, strMessageBoxTitle, buttons);
+                            var result = TopMostMessageBox.Show(message, appCaption, buttons);
                             if (result == DialogResult.Abort)
                             {
-                                b_iSavingStatus_Cancelled = true;
+                                isCancelled = true;
                                 break;
                             }
                             else if (result == DialogResult.Retry)
@@ -248,9 +248,9 @@ namespace PSTConverterWizard
 
                                 try
                                 {
-                                    clientImap = new ImapClient("outlook.office365.com", 993, strUserName_Office365, strPassword_Office365);
+                                    clientImap = new ImapClient("outlook.office365.com", 993, imapUserName, imapPassword);
                                     clientImap.SecurityOptions = SecurityOptions.SSLAuto;
-                                    global_clientImap = clientImap;
+                                    activeImapClient = clientImap;
                                 }
                                 catch
                                 { }
@@ -264,7 +264,7 @@ namespace PSTConverterWizard
                 }
                 else
                 {
-                    if (!checkBoxCreateSep_Sub_Folders.Checked)
+                    if (!createSubfolderCheckBox.Checked)
                     {
                         string file_PathRead = sFolderDisplayName;
                         folderPath = folderPath + '\\' + file_PathRead;
@@ -418,7 +418,7 @@ namespace PSTConverterWizard
 
                     while (true)
                     {
-                        if (b_iSavingStatus_Cancelled)
+                        if (isCancelled)
                             break;
                         if (iStart >= iCount)
                         {
@@ -427,7 +427,7 @@ namespace PSTConverterWizard
                         if (b_Demo_Version_iSavingStatus && iIteration >= 25)
                             break;
 
-                        if (this.checkBoxSplit.Checked == true)
+                        if (this.enableFormatCheck.Checked == true)
                         {
                             CheckPstSize(ref folderInfo_Write, strTreePath, strCurrentFolder, folderInfo);
                         }
@@ -437,7 +437,7 @@ namespace PSTConverterWizard
 
                         try
                         {
-                            if (bIsRunMode_Demo || checkBox_Office365_UseRestAPI.Checked)
+                            if (b_Demo_Version_iSavingStatus || checkBox_Office365_UseRestAPI.Checked)
                             {
                                 mbar_Form_Update(0);
                                 lbl_Form_Labels(folderInfo.DisplayName);
@@ -450,7 +450,7 @@ namespace PSTConverterWizard
                             {
                                 try
                                 {
-                                    if (b_iSavingStatus_Cancelled)
+                                    if (isCancelled)
                                         break;
                                     if (b_Demo_Version_iSavingStatus && iIteration >= 25)
                                         break;
@@ -479,7 +479,7 @@ namespace PSTConverterWizard
                                     {
                                         String file_MSG_Path = String.Empty;
                                         String file_MSG_FileName = String.Empty;
-                                        file_MSG_FileName = FileName_Undefined(oMailMessageForSaving, iIteration);
+                                        file_MSG_FileName = BuildMessageFileName(oMailMessageForSaving, iIteration);
                                         file_MSG_Path = folderPath + '\\' + file_MSG_FileName + ".msg";
                                         if (File.Exists(file_MSG_Path))
                                         {
@@ -508,11 +508,11 @@ namespace PSTConverterWizard
                                     }
                                     else if (iSavingType == 3)
                                     {
-                                        if (iPDFProcessType == 8)
+                                        if (operationMode == 8)
                                         {
                                             String file_MSG_Path = String.Empty;
                                             String file_MSG_FileName = String.Empty;
-                                            file_MSG_FileName = FileName_Undefined(oMailMessageForSaving, iIteration);
+                                            file_MSG_FileName = BuildMessageFileName(oMailMessageForSaving, iIteration);
                                             file_MSG_Path = folderPath + '\\' + file_MSG_FileName + ".pdf";
                                             if (File.Exists(file_MSG_Path))
                                             {
@@ -549,7 +549,7 @@ namespace PSTConverterWizard
                                             {
                                                 MailMessage mail = MailMessage.Load(file_MSG_Path_1);
 
-                                                String file_MSG_FileName = FileName_Undefined(oMailMessageForSaving, iIteration);
+                                                String file_MSG_FileName = BuildMessageFileName(oMailMessageForSaving, iIteration);
                                                 String file_MSG_Path = folderPath + '\\' + file_MSG_FileName + ".htm";
                                                 if (File.Exists(file_MSG_Path))
                                                 {
@@ -707,7 +707,7 @@ namespace PSTConverterWizard
                                     {
                                         String file_MSG_Path = String.Empty;
                                         String file_MSG_FileName = String.Empty;
-                                        file_MSG_FileName = FileName_Undefined(oMailMessageForSaving, iIteration);
+                                        file_MSG_FileName = BuildMessageFileName(oMailMessageForSaving, iIteration);
                                         file_MSG_Path = folderPath + '\\' + file_MSG_FileName + ".eml";
                                         if (File.Exists(file_MSG_Path))
                                         {
@@ -733,7 +733,7 @@ namespace PSTConverterWizard
                                             file_MSG_Path = folderPath + '\\' + iIteration + ".eml";
                                         }
 
-                                        if (iPDFProcessType == 2)
+                                        if (operationMode == 2)
                                         {
                                             file_MSG_Path += Program.RM.GetString("TreeLP	101");
                                         }
@@ -851,7 +851,7 @@ namespace PSTConverterWizard
 
                                             File.WriteAllBytes(file_MSG_Path, Encoding.UTF8.GetBytes(body));
 
-                                            String file_MSG_FileName = FileName_Undefined(mail, iIteration);
+                                            String file_MSG_FileName = BuildMessageFileName(mail, iIteration);
                                             String file_PDF_Path = folderPath + '\\' + file_MSG_FileName + ".pdf";
                                             if (File.Exists(file_PDF_Path))
                                             {
@@ -917,11 +917,11 @@ namespace PSTConverterWizard
                                             }
                                             catch
                                             {
-                                                if (sautsoft_docuum_named != null)
+                                                if (pdfConverter != null)
                                                 {
                                                     try
                                                     {
-                                                        int retVal_3 = sautsoft_docuum_named.ConvertHtmlFileToPDFFile(file_MSG_Path, file_MSG_Path_1_Pdf);
+                                                        int retVal_3 = pdfConverter.ConvertHtmlFileToPDFFile(file_MSG_Path, file_MSG_Path_1_Pdf);
                                                     }
                                                     catch
                                                     { }
@@ -939,7 +939,7 @@ namespace PSTConverterWizard
                                                             File.Copy(file_MSG_Path, file_MSG_Path_new, true);
                                                         }
 
-                                                        int retVal_3 = sautsoft_docuum_named.ConvertHtmlFileToPDFFile(file_MSG_Path_new, file_MSG_Path_1_new);
+                                                        int retVal_3 = pdfConverter.ConvertHtmlFileToPDFFile(file_MSG_Path_new, file_MSG_Path_1_new);
 
                                                         if (File.Exists(file_MSG_Path_1_new))
                                                         {
@@ -1165,7 +1165,7 @@ namespace PSTConverterWizard
 
                                             File.WriteAllBytes(file_MSG_Path, Encoding.UTF8.GetBytes(body));
 
-                                            String file_MSG_FileName = FileName_Undefined(mail, iIteration);
+                                            String file_MSG_FileName = BuildMessageFileName(mail, iIteration);
                                             String file_Out_Path = folderPath + '\\' + file_MSG_FileName + Program.RM.GetString("TreeLP	104");
                                             if (File.Exists(file_Out_Path))
                                             {
@@ -1342,7 +1342,7 @@ namespace PSTConverterWizard
                                                 eConvertDirection = SautinSoft.UseOffice.eDirection.HTML_to_TEXT;
                                             }
 
-                                            String file_MSG_FileName = FileName_Undefined(mail, iIteration);
+                                            String file_MSG_FileName = BuildMessageFileName(mail, iIteration);
                                             String file_Out_Path = folderPath + '\\' + file_MSG_FileName + sDocExtension;
                                             if (File.Exists(file_Out_Path))
                                             {
@@ -1368,7 +1368,7 @@ namespace PSTConverterWizard
                                                 file_Out_Path = folderPath + '\\' + iIteration + sDocExtension;
                                             }
 
-                                            int iConvertResult = oUseOffice.ConvertFile(file_MSG_Path, file_Out_Path, eConvertDirection);
+                                            int iConvertResult = wordConverter.ConvertFile(file_MSG_Path, file_Out_Path, eConvertDirection);
 
                                             if (File.Exists(file_MSG_Path))
                                                 File.Delete(file_MSG_Path);
@@ -1409,7 +1409,7 @@ namespace PSTConverterWizard
                                         }
                                         else
                                         {
-                                            file_MSG_FileName = FileName_Undefined(oMailMessageForSaving, iIteration);
+                                            file_MSG_FileName = BuildMessageFileName(oMailMessageForSaving, iIteration);
                                             file_MSG_Path = folderPath + '\\' + file_MSG_FileName + ".eml";
                                             if (File.Exists(file_MSG_Path))
                                             {
@@ -1457,29 +1457,29 @@ namespace PSTConverterWizard
                                                 {
                                                     try
                                                     {
-                                                        if (notesDatabase_DXL == null)
+                                                        if (currentNotesDocument == null)
                                                         {
-                                                            NotesDatabase oDb = global_notesSession.GetDatabase("", Program.RM.GetString("TreeLP	42"), true);
-                                                            string template = strNotesContactTemplate;
+                                                            NotesDatabase oDb = notesSession.GetDatabase("", Program.RM.GetString("TreeLP	42"), true);
+                                                            string template = TempPSTExportDBPath;
 
-                                                            notesDatabase_DXL = oDb.CreateFromTemplate("", template, true, 0);
-                                                            notesDatabase_DXL.GrantAccess(Program.RM.GetString("TreeLP	44"), ACLLEVEL.ACLLEVEL_READER);
+                                                            currentNotesDocument = oDb.CreateFromTemplate("", template, true, 0);
+                                                            currentNotesDocument.GrantAccess(Program.RM.GetString("TreeLP	44"), ACLLEVEL.ACLLEVEL_READER);
                                                         }
                                                     }
                                                     catch
                                                     {
                                                         String strMSG = String.Empty;
                                                         strMSG = Program.RM.GetString("TreeLP	45");
-                                                        var result_1 = TopMostMessageBox.Show(strMSG, strMessageBoxTitle, MessageBoxButtons.OK);
+                                                        var result_1 = TopMostMessageBox.Show(strMSG, appCaption, MessageBoxButtons.OK);
                                                     }
 
                                                     try
                                                     {
-                                                        if (notesDatabase_DXL != null)
+                                                        if (currentNotesDocument != null)
                                                         {
                                                             MapiContact contact_1 = (MapiContact)eMail_msg.ToMapiMessageItem();
 
-                                                            NotesDocument firstDocument = notesDatabase_DXL.CreateDocument();
+                                                            NotesDocument firstDocument = currentNotesDocument.CreateDocument();
                                                             firstDocument.ReplaceItemValue(Program.RM.GetString("TreeLP	46"), Program.RM.GetString("TreeLP	47"));
                                                             firstDocument.ReplaceItemValue(Program.RM.GetString("TreeLP	48"), Program.RM.GetString("TreeLP	47"));
 
@@ -1666,7 +1666,7 @@ namespace PSTConverterWizard
                                                     {
                                                         MapiCalendar calendar_1 = (MapiCalendar)eMail_msg.ToMapiMessageItem();
 
-                                                        NotesDocument secondDocument = notesDatabase_DXL_Mail.CreateDocument();
+                                                        NotesDocument secondDocument = MainNotesDb.CreateDocument();
                                                         secondDocument.ReplaceItemValue(Program.RM.GetString("TreeLP	46"), Program.RM.GetString("TreeLP	73"));
                                                         try
                                                         {
@@ -1766,9 +1766,9 @@ namespace PSTConverterWizard
                                                             { }
                                                         }
 
-                                                        NotesDocument emailDocument = notesDatabase_DXL_Mail.CreateDocument();
+                                                        NotesDocument emailDocument = MainNotesDb.CreateDocument();
 
-                                                        NotesStream oStream = global_notesSession.CreateStream();
+                                                        NotesStream oStream = notesSession.CreateStream();
                                                         if (eMail_msg.BodyHtml.Length == 0)
                                                         {
                                                             Byte[] bytes = File.ReadAllBytes(file_MSG_Path);
@@ -1955,7 +1955,7 @@ namespace PSTConverterWizard
                                                     sTreeFolderName = sTreeFolderName.Substring(0, index1);
                                             }
 
-                                            String file_MSG_FileName = FileName_Undefined(oMailMessageForSaving, iIteration);
+                                            String file_MSG_FileName = BuildMessageFileName(oMailMessageForSaving, iIteration);
                                             String file_MSG_Path = folderPath + '\\' + iIteration + Program.RM.GetString("TreeLP	113") + file_MSG_FileName + Program.RM.GetString("TreeLP	113") + sTreeFolderName + Program.RM.GetString("TreeLP	114") + iData_Lenth1 + Program.RM.GetString("TreeLP	115");
                                             if (File.Exists(file_MSG_Path))
                                             {
@@ -2064,7 +2064,7 @@ namespace PSTConverterWizard
                                                 if (contact_1 != null)
                                                 {
                                                     String sLine = String.Empty;
-                                                    sLine = GetContactCsvLine(contact_1);
+                                                    sLine = ContactToCsvRow(contact_1);
                                                     File.AppendAllText(file_Text_Path, Program.RM.GetString("TreeLP	38"));
                                                     File.AppendAllText(file_Text_Path, sLine);
                                                 }
@@ -2087,7 +2087,7 @@ namespace PSTConverterWizard
                                                 if (calendar_1 != null)
                                                 {
                                                     String sLine = String.Empty;
-                                                    sLine = GetCalendarCsvLine(calendar_1);
+                                                    sLine = BuildCalendarRow(calendar_1);
                                                     File.AppendAllText(file_Text_Path, Program.RM.GetString("TreeLP	38"));
                                                     File.AppendAllText(file_Text_Path, sLine);
                                                 }
@@ -2107,7 +2107,7 @@ namespace PSTConverterWizard
                                                     File.WriteAllText(file_Text_Path, sHeader);
                                                 }
                                                 String sLine = String.Empty;
-                                                sLine = GetMessageCsvLine(eMail_msg);
+                                                sLine = BuildMessageRow(eMail_msg);
                                                 File.AppendAllText(file_Text_Path, Program.RM.GetString("TreeLP	38"));
                                                 File.AppendAllText(file_Text_Path, sLine);
                                             }
@@ -2148,10 +2148,10 @@ namespace PSTConverterWizard
                                             {
                                                 string message = "Sorry, an error occurred";
                                                 var buttons = MessageBoxButtons.AbortRetryIgnore;
-                                                var result = TopMostMessageBox.Show(message, strMessageBoxTitle, buttons);
+                                                var result = TopMostMessageBox.Show(message, appCaption, buttons);
                                                 if (result == DialogResult.Abort)
                                                 {
-                                                    b_iSavingStatus_Cancelled = true;
+                                                    isCancelled = true;
                                                     break;
                                                 }
                                                 else if (result == DialogResult.Retry)
@@ -2166,7 +2166,7 @@ namespace PSTConverterWizard
 
                                                     try
                                                     {
-                                                        clientImap = new ImapClient("outlook.office365.com", 993, strUserName_Office365, strPassword_Office365);
+                                                        clientImap = new ImapClient("outlook.office365.com", 993, imapUserName, imapPassword);
                                                         clientImap.SecurityOptions = SecurityOptions.SSLAuto;
                                                     }
                                                     catch
@@ -2194,7 +2194,7 @@ namespace PSTConverterWizard
                         }
                         catch (System.Exception mesex)
                         {
-                            if (mesex.Message.ToLower().Contains("in office365 personal pst folders does not contain contacts, calendar, notes folders") && !bIsRunMode_Demo && !checkBox_Office365_UseRestAPI.Checked)
+                            if (mesex.Message.ToLower().Contains("in office365 personal pst folders does not contain contacts, calendar, notes folders") && !b_Demo_Version_iSavingStatus && !checkBox_Office365_UseRestAPI.Checked)
                             {
                                 bIsFolderReadingStopped = true;
                             }

@@ -174,7 +174,7 @@ namespace PSTConverterWizard
                     string outputPath = outputPathBox.Text;
                     // The button is re-enabled before the modal message boxes, which block this
                     // method until the user dismisses them.
-                    this.EnableConvertButton();
+                    this.resetStatus();
                     DialogResult completionResult = MainWindow.TopMostMessageBox.Show(
                         message, appCaption);
                     // When showCompletionNotice is set, a second message from entry 13264 follows
@@ -226,7 +226,7 @@ namespace PSTConverterWizard
                     {
                         // If the restarted run throws, the convert button is re-enabled so the
                         // form can start another conversion.
-                        this.EnableConvertButton();
+                        this.resetStatus();
                     }
                 }
             }
@@ -371,7 +371,7 @@ namespace PSTConverterWizard
                         LocalizedStrings.StringTable.GetString(13197) +
                         outputPathBox.Text.Trim();
                     string outputPath = outputPathBox.Text;
-                    this.EnableConvertButton();
+                    this.resetStatus();
                     MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
                     condition = showCompletionNotice;
@@ -546,7 +546,7 @@ namespace PSTConverterWizard
                         LocalizedStrings.StringTable.GetString(13197) +
                         outputPathBox.Text.Trim();
                     string outputPath = outputPathBox.Text;
-                    this.EnableConvertButton();
+                    this.resetStatus();
                     DialogResult completionResult = MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
                     condition = showCompletionNotice;
@@ -668,7 +668,7 @@ namespace PSTConverterWizard
                         LocalizedStrings.StringTable.GetString(13197) +
                         outputPathBox.Text.Trim();
                     string outputPath = outputPathBox.Text;
-                    this.EnableConvertButton();
+                    this.resetStatus();
                     MainWindow.TopMostMessageBox.Show(
                         message, appCaption);
                     condition = showCompletionNotice;
@@ -711,7 +711,7 @@ namespace PSTConverterWizard
                     }
                     catch
                     {
-                        this.EnableConvertButton();
+                        this.resetStatus();
                     }
                 }
             }
@@ -806,7 +806,7 @@ namespace PSTConverterWizard
                         LocalizedStrings.StringTable.GetString(13197) +
                         outputPathBox.Text.Trim();
                     string outputPath = outputPathBox.Text;
-                    this.EnableConvertButton();
+                    this.resetStatus();
                     DialogResult completionResult = MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
                     condition = showCompletionNotice;
@@ -848,7 +848,7 @@ namespace PSTConverterWizard
                     }
                     catch
                     {
-                        this.EnableConvertButton();
+                        this.resetStatus();
                     }
                 }
             }
@@ -1001,7 +1001,7 @@ namespace PSTConverterWizard
                         LocalizedStrings.StringTable.GetString(13197) +
                         outputPathBox.Text.Trim();
                     string outputPath = outputPathBox.Text;
-                    this.EnableConvertButton();
+                    this.resetStatus();
                     DialogResult completionResult = MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
                     condition = showCompletionNotice;
@@ -1042,7 +1042,7 @@ namespace PSTConverterWizard
                     }
                     catch
                     {
-                        this.EnableConvertButton();
+                        this.resetStatus();
                     }
                 }
             }
@@ -1151,7 +1151,7 @@ namespace PSTConverterWizard
                     // all the other exports use.
                     message += LocalizedStrings.StringTable.GetString(20334) + trimmedOutputPath;
                     string outputPath = outputPathBox.Text;
-                    this.EnableConvertButton();
+                    this.resetStatus();
                     DialogResult completionResult = MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
                     condition = showCompletionNotice;
@@ -1192,7 +1192,7 @@ namespace PSTConverterWizard
                     }
                     catch
                     {
-                        this.EnableConvertButton();
+                        this.resetStatus();
                     }
                 }
             }

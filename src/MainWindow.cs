@@ -475,7 +475,7 @@ namespace PSTConverterWizard
 					if (node.Checked)
 					{
 						string strsystemname = System.Environment.MachineName +
-						                       LocalizedStrings.StringTable.GetString(2133);
+						                       folderTree.PathSeparator;
 
 						// FullPath starts with the machine name and separator string 2133. Replace
 						// strips every occurrence of that text, which leaves the file-system path.

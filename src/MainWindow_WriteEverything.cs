@@ -256,7 +256,7 @@ namespace PSTConverterWizard
                     FileString = String.Concat(Items);
 
                     DialogResult DResult = TopMostMessageBox.Show(FileString, appCaption, MessageBoxButtons.OK);
-                    EnableDisableForm();
+                    resetStatus();
                     return;
                 }
 
@@ -357,7 +357,7 @@ namespace PSTConverterWizard
                     String trimmedPath = outputPathBox.Text.Trim();
                     message += String.Concat(StringTable.GetString(13197), trimmedPath);
                     String outputPath = outputPathBox.Text;
-                    EnableDisableForm();
+                    resetStatus();
                     TopMostMessageBox.Show(message, appCaption);
                     if (showCompletionNotice)
                     {
@@ -390,7 +390,7 @@ namespace PSTConverterWizard
                     }
                     catch
                     {
-                        EnableDisableForm();
+                        resetStatus();
                     }
                 }
             }
@@ -399,7 +399,7 @@ namespace PSTConverterWizard
                 // Any unexpected error shows its text and re-enables the form so the user can
                 // start again.
                 MessageBox.Show(ex.Message);
-                EnableDisableForm();
+                resetStatus();
             }
         }
 
@@ -483,7 +483,7 @@ namespace PSTConverterWizard
                         // A failure on one archive ends the whole run. The error is shown, the
                         // form is re-enabled, and no completion message follows.
                         MessageBox.Show(ex.Message);
-                        EnableDisableForm();
+                        resetStatus();
                         return;
                     }
                 }
@@ -499,7 +499,7 @@ namespace PSTConverterWizard
                         message = StringTable.GetString(13128);
                     String trimmedPath = outputPathBox.Text.Trim();
                     message += String.Concat(StringTable.GetString(13540), trimmedPath);
-                    EnableDisableForm();
+                    resetStatus();
                     TopMostMessageBox.Show(message, appCaption);
                     if (showCompletionNotice)
                     {
@@ -519,14 +519,14 @@ namespace PSTConverterWizard
                     }
                     catch
                     {
-                        EnableDisableForm();
+                        resetStatus();
                     }
                 }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-                EnableDisableForm();
+                resetStatus();
             }
         }
 
@@ -584,7 +584,7 @@ namespace PSTConverterWizard
                         // Any failure, including one while creating the folder, stops the run here
                         // without a completion message.
                         MessageBox.Show(ex.Message);
-                        EnableDisableForm();
+                        resetStatus();
                         return;
                     }
                 }
@@ -604,7 +604,7 @@ namespace PSTConverterWizard
                         message = StringTable.GetString(13128);
                     String trimmedPath = outputPathBox.Text.Trim();
                     message += String.Concat(StringTable.GetString(13672), trimmedPath);
-                    EnableDisableForm();
+                    resetStatus();
                     TopMostMessageBox.Show(message, appCaption);
                     if (showCompletionNotice)
                     {
@@ -624,14 +624,14 @@ namespace PSTConverterWizard
                     }
                     catch
                     {
-                        EnableDisableForm();
+                        resetStatus();
                     }
                 }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-                EnableDisableForm();
+                resetStatus();
             }
         }
     }

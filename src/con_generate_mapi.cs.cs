@@ -413,7 +413,7 @@ namespace PSTConverterWizard
                     #region FileBrowsing
 
                     string strFileName = string.Empty;
-                    string[] fileArray = fileDialog.FileNames;
+                    string[] fileArray = Array.ConvertAll(fileDialog.FileNames, name => name.Replace('/', '\\'));
                     int fileCount = fileArray.Length;
                     if (fileArray.Length > 0)
                     {
