@@ -83,6 +83,9 @@ namespace PSTConverterWizard
         /// </summary>
         private void InitializeState()
         {
+            // Mono first stacks the bottom panel over the page's buttons; raise them again.
+            foreach (Control button in new Control[] { Switchbtnaddfolder, Nextbtnfile, actionButton })
+                button.BringToFront();
             wizardStep = 2;
             SelectTab(wizardStep);
             ResetFormState();
@@ -106,6 +109,21 @@ namespace PSTConverterWizard
             folderTree.Visible = step == 3;
             optionsGroup.Visible = false;
             Panelinfo.Visible = step >= 4;
+        }
+
+        /// <summary>
+        /// The dialogs' filters come from the hidden string table, whose stand-in gives only the
+        /// key, which is no filter: the dialog then shows every file.
+        /// </summary>
+        private static void SetFilter(FileDialog dialog, string filter)
+        {
+            try
+            {
+                dialog.Filter = filter;
+            }
+            catch (ArgumentException)
+            {
+            }
         }
 
         private void AddRootNode()

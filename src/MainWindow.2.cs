@@ -1015,11 +1015,11 @@ namespace PSTConverterWizard {
             this.Listviewcontextmenustrip.ShowImageMargin = false;
             this.Listviewcontextmenustrip.Size = new System.Drawing.Size(36, 4);
             this.Listviewcontextmenustrip.Opening += new System.ComponentModel.CancelEventHandler(this.contextmenustrip_opening);
-            this.saveDialog.Filter = StringTable.GetString(8360);
+            SetFilter(this.saveDialog, StringTable.GetString(8360));
             this.Choosefile.FileName = StringTable.GetString(8391);
             this.scanWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.scanWorker_DoWork);
             this.treeWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.BuildTreeInBackground);
-            this.fileDialog.Filter = StringTable.GetString(8422);
+            SetFilter(this.fileDialog, StringTable.GetString(8422));
             this.fileDialog.Multiselect = true;
             this.AllowDrop = true;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);

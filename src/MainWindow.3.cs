@@ -321,7 +321,7 @@ namespace PSTConverterWizard
                 saveDialog.InitialDirectory = outputPathBox.Text;
 
                 lastStatus = LocalizedStrings.StringTable.GetString(2376);
-                saveDialog.Filter = LocalizedStrings.StringTable.GetString(8360);
+                SetFilter(saveDialog, LocalizedStrings.StringTable.GetString(8360));
 
                 var now = DateTime.Now;
 
@@ -402,7 +402,7 @@ namespace PSTConverterWizard
 
                 saveDialog.FileName = converted;
 
-                saveDialog.Filter = LocalizedStrings.StringTable.GetString(8700);
+                SetFilter(saveDialog, LocalizedStrings.StringTable.GetString(8700));
 
                 outputPathBox.Text = outputPathBox.Text +
                     LocalizedStrings.StringTable.GetString(2133) + converted +

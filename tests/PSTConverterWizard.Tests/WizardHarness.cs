@@ -25,45 +25,48 @@ namespace PSTConverterWizard.Tests
         /// <summary>The files the next file dialog is answered with.</summary>
         public string[] DialogFiles;
         readonly HashSet<Form> answered = new HashSet<Form>();
-        readonly Thread ui;
+        static WizardHarness current;
+        static Control marshal;
 
         static WizardHarness()
         {
             // The file manager stand-in that the exports start with their output folder.
             string stubs = Path.Combine(Root, "stubs", "bin");
             Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
-        }
-
-        public WizardHarness()
-        {
-            ManualResetEvent shown = new ManualResetEvent(false);
-            ui = new Thread(() =>
+            // One UI thread with one message loop serves every test in turn.
+            // The UI thread touches no static field until this constructor has ended.
+            ManualResetEvent started = new ManualResetEvent(false);
+            Control uiControl = null;
+            Thread ui = new Thread(() =>
             {
-                Window = new MainWindow();
+                uiControl = new Control();
+                IntPtr handle = uiControl.Handle;
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-                timer.Tick += (s, e) => AnswerDialogs();
+                timer.Tick += (s, e) => current?.AnswerDialogs();
                 timer.Start();
-                Window.Shown += (s, e) => shown.Set();
-                Application.Run(Window);
+                started.Set();
+                Application.Run();
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.IsBackground = true;
             ui.Start();
-            if (!shown.WaitOne(60000))
-                throw new TimeoutException("the window did not open");
+            started.WaitOne();
+            marshal = uiControl;
+        }
+
+        public WizardHarness()
+        {
+            current = this;
+            marshal.Invoke(new MethodInvoker(() =>
+            {
+                Window = new MainWindow();
+                Window.Show();
+            }));
         }
 
         /// <summary>The repository's root folder (the one holding stubs/ and tests/).</summary>
-        public static string Root
-        {
-            get
-            {
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
-                while (!Directory.Exists(Path.Combine(dir, "stubs")))
-                    dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-                return dir;
-            }
-        }
+        public static readonly string Root = typeof(WizardHarness).Assembly
+            .GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "RepositoryRoot").Value;
 
         /// <summary>Copies tests/data/name into dir and gives its path.</summary>
         public static string CopyData(string name, string dir)
@@ -223,34 +226,32 @@ namespace PSTConverterWizard.Tests
                     DialogResult answer = buttons == MessageBoxButtons.OK ? DialogResult.OK : Reply;
                     form.BeginInvoke(new MethodInvoker(() => form.DialogResult = answer));
                 }
-                else if (type.DeclaringType == typeof(FileDialog) && DialogFiles != null)
+                else if (type.Name == "DialogForm" && DialogFiles != null)
                 {
-                    answered.Add(form);
                     FileDialog dialog = new[] { "fileDialog", "saveDialog" }
                         .Select(name => (FileDialog)typeof(MainWindow).GetField(name, Private).GetValue(Window))
-                        .First(d => typeof(FileDialog).GetField("form", Private).GetValue(d) == form);
-                    typeof(FileDialog).GetField("fileNames", Private).SetValue(dialog, DialogFiles);
+                        .FirstOrDefault(d => typeof(FileDialog).GetField("form", Private).GetValue(d) == form);
+                    if (dialog == null)
+                        continue;
+                    answered.Add(form);
+                    // Typed into the dialog's name box as quoted names, then its Open/Save button.
+                    ComboBox names = (ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog);
+                    names.Text = string.Join(" ", DialogFiles.Select(f => "\"" + f + "\""));
                     DialogFiles = null;
-                    form.DialogResult = DialogResult.OK;
+                    typeof(FileDialog).GetMethod("OnClickOpenSaveButton", Private).Invoke(dialog, new object[] { this, EventArgs.Empty });
                 }
             }
         }
 
         public void Dispose()
         {
-            try
+            Ui(() =>
             {
-                Ui(() =>
-                {
-                    typeof(MainWindow).GetField("workerThread", Private).SetValue(Window, null);
-                    Reply = DialogResult.Yes;
-                    Window.Close();
-                });
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-            ui.Join(10000);
+                typeof(MainWindow).GetField("workerThread", Private).SetValue(Window, null);
+                Reply = DialogResult.Yes;
+                Window.Close();
+            });
+            current = null;
         }
     }
 }
