@@ -255,7 +255,7 @@ namespace PSTConverterWizard
 
                     if (Directory.Exists(fdest) == true )
                     {
-                        System.Diagnostics.Process.Start("explorer.exe", fdest);
+                        System.Diagnostics.Process.Start("explorer.exe", fdest.Replace('\\', '/'));
                     }
                 }
                 else
