@@ -286,7 +286,7 @@ namespace PSTConverterWizard
                             {
                                 bIsO365PersonaRestriction = true;
                                 strFolderPath_For_Office365 = folderPath;
-                                strFolderPath_For_Office365 = strFolderPath_For_Office365.Replace(strCurrentFolder, "");
+                                strFolderPath_For_Office365 = strFolderPath_For_Office365.Replace(strCurrentFolder, sFolderDisplayName + '\\');
                                 strFolderPath_For_Office365 = strFolderPath_For_Office365.Remove(strFolderPath_For_Office365.Length - 1, 1);
                                 strFolderPath_For_Office365 += ".pst";
 
