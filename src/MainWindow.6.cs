@@ -1007,7 +1007,7 @@ namespace PSTConverterWizard
                                                     cb.SetGState(gState);
 
 
-                                                    cb.SetColorFill(BaseColor.BLUE);
+                                                    cb.SetColorFill(BaseColor.Blue);
                                                     cb.BeginText();
                                                     cb.ShowTextAligned(Element.ALIGN_CENTER, "Aspose.Email 21.8", pageSize.Width / 2, pageSize.Height / 2, 45);
                                                     cb.EndText();
@@ -1018,7 +1018,7 @@ namespace PSTConverterWizard
 
                                             pdfStamper.Close();
 
-                                            if (File.Exists(file_MSG_Path_2) && msg_1.Attachments.Count > 0)
+                                            if (File.Exists(file_MSG_Path_2))
                                             {
                                                 if (File.Exists(file_MSG_Path_1_Pdf))
                                                     File.Delete(file_MSG_Path_1_Pdf);
