@@ -24,6 +24,8 @@ namespace PSTConverterWizard.Tests
         public DialogResult Reply = DialogResult.Yes;
         /// <summary>The files the next file dialog is answered with.</summary>
         public string[] DialogFiles;
+        /// <summary>The folder the next folder dialog is answered with.</summary>
+        public string DialogFolder;
         readonly HashSet<Form> answered = new HashSet<Form>();
         static WizardHarness current;
         static Control marshal;
@@ -225,6 +227,14 @@ namespace PSTConverterWizard.Tests
                     MessageBoxButtons buttons = (MessageBoxButtons)type.GetField("msgbox_buttons", Private).GetValue(form);
                     DialogResult answer = buttons == MessageBoxButtons.OK ? DialogResult.OK : Reply;
                     form.BeginInvoke(new MethodInvoker(() => form.DialogResult = answer));
+                }
+                else if (type.Name == "DialogForm" && DialogFolder != null
+                         && type.GetField("owner", Private).GetValue(form) is FolderBrowserDialog folders)
+                {
+                    answered.Add(form);
+                    typeof(FolderBrowserDialog).GetField("selectedPath", Private).SetValue(folders, DialogFolder);
+                    DialogFolder = null;
+                    form.DialogResult = DialogResult.OK;
                 }
                 else if (type.Name == "DialogForm" && DialogFiles != null)
                 {

@@ -52,6 +52,12 @@ namespace PSTConverterWizard.Tests
                 h.Click("AskConfirmation");
                 h.Call("FillTree");
                 Assert.Equal(3, h.Ui(() => WizardHarness.AllNodes(Control<TreeView>(h, "folderTree").Nodes).Count()));
+
+                // A folder chosen with the browse button is scanned instead of the added files.
+                h.DialogFolder = dir;
+                h.Click("OnBrowseClick");
+                Assert.False(h.Get<bool>("filesChosen"));
+                Assert.Equal(dir.Replace('/', '\\'), h.Ui(() => Control<TextBox>(h, "folderPathBox").Text));
             }
         }
 
@@ -163,7 +169,6 @@ namespace PSTConverterWizard.Tests
                 Assert.True(h.WaitFor(() => h.Messages.Any(m => m.StartsWith("13089")), 60000));
                 Assert.Contains("1962", h.Messages);
                 Assert.True(h.Get<bool>("isCancelled"));
-                Assert.True(Directory.GetDirectories(dir + "/..").Length >= 0);
             }
         }
 
