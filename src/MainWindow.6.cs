@@ -513,12 +513,12 @@ namespace PSTConverterWizard
                                             String file_MSG_Path = String.Empty;
                                             String file_MSG_FileName = String.Empty;
                                             file_MSG_FileName = BuildMessageFileName(oMailMessageForSaving, iIteration);
-                                            file_MSG_Path = folderPath + '\\' + file_MSG_FileName + ".pdf";
+                                            file_MSG_Path = folderPath + '\\' + file_MSG_FileName + ".mht";
                                             if (File.Exists(file_MSG_Path))
                                             {
 
                                                 file_MSG_Path = String.Empty;
-                                                file_MSG_Path = folderPath + '\\' + file_MSG_FileName + '_' + iIteration + ".pdf";
+                                                file_MSG_Path = folderPath + '\\' + file_MSG_FileName + '_' + iIteration + ".mht";
                                             }
                                             try
                                             {
@@ -535,7 +535,7 @@ namespace PSTConverterWizard
                                             }
                                             else
                                             {
-                                                file_MSG_Path = folderPath + '\\' + iIteration + ".pdf";
+                                                file_MSG_Path = folderPath + '\\' + iIteration + ".mht";
                                             }
 
                                             oMailMessageForSaving.Save(file_MSG_Path, SaveOptions.DefaultMhtml);
