@@ -12,16 +12,6 @@ namespace PSTConverterWizard.Tests
     {
         const string Report = "Q1 sales: 120\n";
 
-        // the example store converted to the destination; gives the folder holding the output
-        static string Export(int destination)
-        {
-            string dir = WizardHarness.NewFolder();
-            string store = WizardHarness.CopyData("example.pst", dir);
-            using (WizardHarness h = new WizardHarness())
-                h.Convert(destination, Path.Combine(dir, "out"), new[] { store });
-            return dir;
-        }
-
         static string[] Files(string dir, string name)
         {
             return Directory.GetFiles(dir, name, SearchOption.AllDirectories);
@@ -40,7 +30,7 @@ namespace PSTConverterWizard.Tests
         [Fact]
         public void MsgFilesReadBackWithSubjectSenderAndBody()
         {
-            string dir = Export(0);
+            string dir = WizardHarness.Export(0);
             Assert.Equal(7, Files(dir, "*.msg").Length);
             // file-naming choice 0: subject, day, month, year with the string-table separators
             string file = Files(dir, "Quarterly report12733" + "1" + "12736" + "3" + "12736" + "2024.msg").Single();
@@ -58,7 +48,7 @@ namespace PSTConverterWizard.Tests
         [InlineData(2, ".emlTreeLP\t101")]
         public void EmlFilesHoldHeadersBodyAndAttachment(int destination, string ending)
         {
-            string dir = Export(destination);
+            string dir = WizardHarness.Export(destination);
             Assert.Equal(7, Files(dir, "*" + ending).Length);
             MimeMessage m = MimeMessage.Load(Files(dir, "Quarterly report*" + ending).Single());
             Assert.Equal("ann@example.org", m.From.Mailboxes.Single().Address);
@@ -89,7 +79,7 @@ namespace PSTConverterWizard.Tests
         [Fact]
         public void MboxPerFolderHoldsAllItsMails()
         {
-            string dir = Export(6);
+            string dir = WizardHarness.Export(6);
             string inbox = Files(dir, "Inbox.mbox").Single();
             Assert.Equal(new[] { "Quarterly report", "Lunch on Friday" }, MboxSubjects(inbox));
             Assert.StartsWith("From ann@example.org ", File.ReadAllText(inbox));
@@ -99,7 +89,7 @@ namespace PSTConverterWizard.Tests
         [Fact]
         public void HtmlPagesHaveHeadersBodyAndAttachmentBeside()
         {
-            string dir = Export(7);
+            string dir = WizardHarness.Export(7);
             string page = File.ReadAllText(Files(dir, "Quarterly report*.htm").Single());
             Assert.Contains("ann@example.org", page);
             Assert.Contains("bob@example.org", page);
@@ -112,7 +102,7 @@ namespace PSTConverterWizard.Tests
         [Fact]
         public void MhtmlIsMultipartRelatedWithHeadersAndBody()
         {
-            string dir = Export(8);
+            string dir = WizardHarness.Export(8);
             Assert.Empty(Files(dir, "*.pdf"));
             MimeMessage m = MimeMessage.Load(Files(dir, "Lunch on Friday*.mht").Single());
             Assert.IsType<MultipartRelated>(m.Body);
@@ -125,7 +115,7 @@ namespace PSTConverterWizard.Tests
         [Fact]
         public void CalendarItemsGoToOneIcsFile()
         {
-            string text = One(Export(12), "TreeLP\t109TreeLP\t108");
+            string text = One(WizardHarness.Export(12), "TreeLP\t109TreeLP\t108");
             Assert.Equal(2, Count(text, "BEGIN:VEVENT"));
             Assert.Contains("SUMMARY:Team meeting\r\n", text);
             Assert.Contains("LOCATION:Room 4\r\n", text);
@@ -136,7 +126,7 @@ namespace PSTConverterWizard.Tests
         [Fact]
         public void ContactsGoToOneVcfFile()
         {
-            string text = One(Export(13), "TreeLP\t118TreeLP\t117");
+            string text = One(WizardHarness.Export(13), "TreeLP\t118TreeLP\t117");
             Assert.Equal(2, Count(text, "BEGIN:VCARD"));
             Assert.Contains("FN:Ann Lee\r\n", text);
             Assert.Contains("N:Lee;Ann;;;\r\n", text);
@@ -148,7 +138,7 @@ namespace PSTConverterWizard.Tests
         [Fact]
         public void CsvRowsForMailsContactsAndAppointments()
         {
-            string dir = Export(14);
+            string dir = WizardHarness.Export(14);
             string mails = File.ReadAllText(Files(dir, "TreeLP\t122TreeLP\t119").Single(f => Path.GetFileName(Path.GetDirectoryName(f)) == "Inbox"));
             Assert.StartsWith("TreeLP\t123", mails);
             Assert.Contains("Quarterly report", mails);
@@ -194,7 +184,7 @@ namespace PSTConverterWizard.Tests
         [Fact]
         public void FileNamesCarryTheSize()
         {
-            string dir = Export(20);
+            string dir = WizardHarness.Export(20);
             string file = Files(dir, "*Quarterly report*").Single();
             Assert.EndsWith("TreeLP\t114" + new FileInfo(file).Length + "TreeLP\t115", file);
             Assert.Equal("Quarterly report", MimeMessage.Load(file).Subject);

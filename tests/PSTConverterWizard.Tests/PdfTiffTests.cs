@@ -13,15 +13,6 @@ namespace PSTConverterWizard.Tests
 {
     public class PdfTiffTests
     {
-        static string Export(int destination)
-        {
-            string dir = WizardHarness.NewFolder();
-            string store = WizardHarness.CopyData("example.pst", dir);
-            using (WizardHarness h = new WizardHarness())
-                h.Convert(destination, Path.Combine(dir, "out"), new[] { store });
-            return dir;
-        }
-
         // a poppler-utils tool's output
         static string Poppler(string tool, string args)
         {
@@ -37,7 +28,7 @@ namespace PSTConverterWizard.Tests
         [Fact]
         public void PdfPerMailHasTextAttachmentAndWatermark()
         {
-            string[] pdfs = Directory.GetFiles(Export(5), "*.pdf", SearchOption.AllDirectories);
+            string[] pdfs = Directory.GetFiles(WizardHarness.Export(5), "*.pdf", SearchOption.AllDirectories);
             Assert.Equal(7, pdfs.Length);
             string report = pdfs.Single(f => Path.GetFileName(f) == "Quarterly report12733" + "1" + "12736" + "3" + "12736" + "2024.pdf");
             string text = Poppler("pdftotext", "\"" + report + "\" -");
@@ -60,7 +51,7 @@ namespace PSTConverterWizard.Tests
         [Fact]
         public void TiffPerMailShowsHeaderAndBody()
         {
-            string dir = Export(9);
+            string dir = WizardHarness.Export(9);
             // the files that start as a little-endian TIFF (the attachment is saved beside them)
             string[] tiffs = Directory.GetFiles(dir, "*", SearchOption.AllDirectories)
                 .Where(f => File.ReadAllBytes(f).Take(4).SequenceEqual(new byte[] { 0x49, 0x49, 42, 0 })).ToArray();

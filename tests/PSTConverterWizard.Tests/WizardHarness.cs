@@ -79,6 +79,16 @@ namespace PSTConverterWizard.Tests
             return target;
         }
 
+        /// <summary>The example store converted to the destination; gives the folder holding the output.</summary>
+        public static string Export(int destination)
+        {
+            string dir = NewFolder();
+            string store = CopyData("example.pst", dir);
+            using (WizardHarness h = new WizardHarness())
+                h.Convert(destination, Path.Combine(dir, "out"), new[] { store });
+            return dir;
+        }
+
         public static string NewFolder()
         {
             string dir = Path.Combine(Path.GetTempPath(), "pstw-" + Guid.NewGuid().ToString("N").Substring(0, 8));
