@@ -86,11 +86,13 @@ namespace PSTConverterWizard
             // Mono first stacks the bottom panel over the page's buttons; raise them again.
             foreach (Control button in new Control[] { Switchbtnaddfolder, Nextbtnfile, actionButton })
                 button.BringToFront();
-            wizardStep = 2;
-            SelectTab(wizardStep);
+            PSTMergeWizard();
             ResetFormState();
         }
 
+        /// <summary>
+        /// Back to the first page, the choice of the source stores.
+        /// </summary>
         private bool PSTMergeWizard()
         {
             wizardStep = 2;
