@@ -83,7 +83,7 @@ namespace Aspose.Email
 
         internal MimeMessage ToMime()
         {
-            var m = new MimeMessage { Subject = Subject, Date = new DateTimeOffset(Date) };
+            var m = new MimeMessage { Subject = Subject, Date = Date == DateTime.MinValue ? DateTimeOffset.MinValue : new DateTimeOffset(Date) };
             if (From.Address.Length > 0) m.From.Add(From.ToMime());
             m.To.AddRange(To.Select(a => a.ToMime()));
             m.Cc.AddRange(CC.Select(a => a.ToMime()));
