@@ -139,7 +139,7 @@ namespace PSTConverterWizard
                 return;
             srcMboxFiles.Clear();
             filesChosen = true;
-            folderPathBox.Text = string.Join(";", fileDialog.FileNames).Replace('/', '\\');
+            folderPathBox.Text = fileDialog.FileName.Replace('/', '\\');
         }
 
         private void AskConfirmation(object sender, EventArgs e)

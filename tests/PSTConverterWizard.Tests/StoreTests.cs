@@ -22,7 +22,7 @@ namespace PSTConverterWizard.Tests
             return store.Descendants("item").First(i => (string)i.Element("Subject") == subject);
         }
 
-        static string[] TwoStores(string dir)
+        internal static string[] TwoStores(string dir)
         {
             string first = WizardHarness.CopyData("example.pst", dir);
             string second = Path.Combine(dir, "second.pst");

@@ -103,10 +103,10 @@ namespace PSTConverterWizard.Tests
         public void OptionsSetTheOutputAndTheControls()
         {
             string dir = WizardHarness.NewFolder();
-            string store = WizardHarness.CopyData("example.pst", dir);
             using (WizardHarness h = new WizardHarness())
             {
-                h.AddStores(store);
+                // Two stores in one folder: save-at-source gives that folder, not the joined names.
+                h.AddStores(StoreTests.TwoStores(dir));
                 h.Next();
                 h.Tick();
                 h.Next();
