@@ -275,7 +275,7 @@ namespace PSTConverterWizard
             catch (Exception exp)
             {
                 // Any failure outside the per-file loop, such as creating the single output store,
-                // is shown to the user, and then SaveChanges still runs.
+                // is shown to the user, and then resetStatus re-enables the form.
                 DialogResult msgBox = System.Windows.Forms.MessageBox.Show(exp.Message);
                 
                 resetStatus();

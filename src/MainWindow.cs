@@ -477,7 +477,7 @@ namespace PSTConverterWizard
 						string strsystemname = System.Environment.MachineName +
 						                       folderTree.PathSeparator;
 
-						// FullPath starts with the machine name and separator string 2133. Replace
+						// FullPath starts with the machine name and the tree's PathSeparator. Replace
 						// strips every occurrence of that text, which leaves the file-system path.
 						string psthpath = node.FullPath.Replace(strsystemname, "");
 						fullselectpathcollection.Add(psthpath);
