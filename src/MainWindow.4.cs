@@ -455,7 +455,7 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    sData = sData + strAppend + currentMessage.Subject + strAppend + Splitter;
+                    sData = sData + strAppend + currentMessage.Subject?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
                 {
@@ -464,8 +464,8 @@ namespace PSTConverterWizard
                 try
                 {
                     string strRtfMessage = currentMessage.Body;
-                    // Only the body has its embedded quotes doubled, as CSV quoting requires. A
-                    // body of say "hi" becomes "say ""hi""".
+                    // Embedded quotes are doubled, as CSV quoting requires, here and in every
+                    // text field. A body of say "hi" becomes "say ""hi""".
                     strRtfMessage =  strRtfMessage.Replace("\"", "\"" + "\"");
                     sData = sData + strAppend + strRtfMessage + strAppend + Splitter;
                 }
@@ -475,7 +475,7 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    sData = sData + strAppend + currentMessage.SenderEmailAddress + strAppend + Splitter;
+                    sData = sData + strAppend + currentMessage.SenderEmailAddress?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
                 {
@@ -483,7 +483,7 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    sData = sData + strAppend + currentMessage.DisplayTo + strAppend + Splitter;
+                    sData = sData + strAppend + currentMessage.DisplayTo?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
                 {
@@ -491,7 +491,7 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    sData = sData + strAppend + currentMessage.DisplayCc + strAppend + Splitter;
+                    sData = sData + strAppend + currentMessage.DisplayCc?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
                 {
@@ -524,7 +524,7 @@ namespace PSTConverterWizard
                
                 try
                 {
-                    sData = sData + strAppend + currentMessage.Subject + strAppend + Splitter;
+                    sData = sData + strAppend + currentMessage.Subject?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
                 {
@@ -579,7 +579,7 @@ namespace PSTConverterWizard
                 try
                 {
                     string value = currentMessage.ReminderFileParameter;
-                    sData = sData + strAppend + value + strAppend + Splitter;
+                    sData = sData + strAppend + value?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
                 {
@@ -592,7 +592,7 @@ namespace PSTConverterWizard
                 try
                 {
                     string value = currentMessage.Billing;
-                    sData = sData + strAppend + value + strAppend + Splitter;
+                    sData = sData + strAppend + value?.Replace("\"", "\"\"") + strAppend + Splitter;
 
                 }
                 catch
@@ -604,7 +604,7 @@ namespace PSTConverterWizard
                     String[] saValue = currentMessage.Categories;
                     // Only the first category is written. A null or empty array throws here and
                     // gives an empty field.
-                    sData = sData + strAppend + saValue[0] + strAppend + Splitter;
+                    sData = sData + strAppend + saValue[0]?.Replace("\"", "\"\"") + strAppend + Splitter;
 
                 }
                 catch
@@ -614,7 +614,7 @@ namespace PSTConverterWizard
                 try
                 {
                     string value = currentMessage.Location;
-                    sData = sData + strAppend + value + strAppend + Splitter;
+                    sData = sData + strAppend + value?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
                 {
@@ -623,7 +623,7 @@ namespace PSTConverterWizard
                 try
                 {
                     string value = currentMessage.Mileage;
-                    sData = sData + strAppend + value + strAppend + Splitter;
+                    sData = sData + strAppend + value?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
                 {

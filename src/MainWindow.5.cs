@@ -22,8 +22,9 @@ namespace PSTConverterWizard
             string str = string.Empty;
             try
             {
-                // Every value is written as quote, value, quote, comma, so the row ends with a
-                // comma after its last field. A lone comma adds an empty unquoted column.
+                // Every value is written as quote, value with its quote marks doubled, quote,
+                // comma, so the row ends with a comma after its last field. A lone comma adds an
+                // empty unquoted column.
                 char chr = '\"';
                 char ch = ',';
                 try
@@ -31,11 +32,11 @@ namespace PSTConverterWizard
                     // C# string concatenation treats a null operand as empty, so a null name part
                     // comes out as "" without throwing. A null NameInfo throws on this first line
                     // before anything is added.
-                    str = str + chr.ToString() + contact.NameInfo.DisplayNamePrefix + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.NameInfo.GivenName + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.NameInfo.MiddleName + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.NameInfo.Surname + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.NameInfo.Generation + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.NameInfo.DisplayNamePrefix?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.NameInfo.GivenName?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.NameInfo.MiddleName?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.NameInfo.Surname?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.NameInfo.Generation?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
                 }
                 catch
                 {
@@ -50,9 +51,9 @@ namespace PSTConverterWizard
                 try
                 {
                     // Columns 6 to 8 hold company, department and title.
-                    str = str + chr.ToString() + contact.ProfessionalInfo.CompanyName + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.ProfessionalInfo.DepartmentName + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.ProfessionalInfo.Title + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.ProfessionalInfo.CompanyName?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.ProfessionalInfo.DepartmentName?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.ProfessionalInfo.Title?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
                 }
                 catch
                 {
@@ -64,7 +65,7 @@ namespace PSTConverterWizard
                 {
                     // The work street has its own try so that a missing WorkAddress still produces
                     // exactly one column here, column 9.
-                    str = str + chr.ToString() + contact.PhysicalAddresses.WorkAddress.Street + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.PhysicalAddresses.WorkAddress.Street?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
                 }
                 catch
                 {
@@ -78,10 +79,10 @@ namespace PSTConverterWizard
                 {
                     // Columns 12 to 15 hold the work city, state or province, postal code and
                     // country. With no WorkAddress, columns 9 to 15 read "",,,"","","","",.
-                    str = str + chr.ToString() + contact.PhysicalAddresses.WorkAddress.City + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.PhysicalAddresses.WorkAddress.StateOrProvince + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.PhysicalAddresses.WorkAddress.PostalCode + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.PhysicalAddresses.WorkAddress.Country + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.PhysicalAddresses.WorkAddress.City?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.PhysicalAddresses.WorkAddress.StateOrProvince?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.PhysicalAddresses.WorkAddress.PostalCode?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.PhysicalAddresses.WorkAddress.Country?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
                 }
                 catch
                 {
@@ -94,7 +95,7 @@ namespace PSTConverterWizard
                 {
                     // The home address repeats the work layout: the street in column 16, empty
                     // columns 17 and 18, then city to country in columns 19 to 22.
-                    str = str + chr.ToString() + contact.PhysicalAddresses.HomeAddress.Street + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.PhysicalAddresses.HomeAddress.Street?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
                 }
                 catch
                 {
@@ -104,10 +105,10 @@ namespace PSTConverterWizard
                 str = str + ch.ToString();
                 try
                 {
-                    str = str + chr.ToString() + contact.PhysicalAddresses.HomeAddress.City + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.PhysicalAddresses.HomeAddress.StateOrProvince + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.PhysicalAddresses.HomeAddress.PostalCode + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.PhysicalAddresses.HomeAddress.Country + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.PhysicalAddresses.HomeAddress.City?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.PhysicalAddresses.HomeAddress.StateOrProvince?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.PhysicalAddresses.HomeAddress.PostalCode?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.PhysicalAddresses.HomeAddress.Country?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
                 }
                 catch
                 {
@@ -127,11 +128,11 @@ namespace PSTConverterWizard
                 str = str + ch.ToString();
                 try
                 {
-                    // Fax and business phone share one try block. If reading BusinessFax throws,
-                    // the catch writes both columns 31 and 32 empty, even when Telephones has a
-                    // business number.
-                    str = str + chr.ToString() + contact.ElectronicAddresses.BusinessFax.FaxNumber + chr.ToString() + ch.ToString();
-                    str = str + chr.ToString() + contact.Telephones.BusinessTelephoneNumber + chr.ToString() + ch.ToString();
+                    // Fax and business phone share one try block and one statement, so the row
+                    // gets either both columns 31 and 32 or, when either read throws, the two
+                    // empty fields of the catch.
+                    str = str + chr.ToString() + contact.ElectronicAddresses.BusinessFax.FaxNumber?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString()
+                        + chr.ToString() + contact.Telephones.BusinessTelephoneNumber?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
                 }
                 catch
                 {
@@ -146,7 +147,7 @@ namespace PSTConverterWizard
                 str = str + ch.ToString();
                 try
                 {
-                    str = str + chr.ToString() + contact.Telephones.HomeTelephoneNumber + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.Telephones.HomeTelephoneNumber?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
                 }
                 catch
                 {
@@ -157,7 +158,7 @@ namespace PSTConverterWizard
                 str = str + ch.ToString();
                 try
                 {
-                    str = str + chr.ToString() + contact.Telephones.MobileTelephoneNumber + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.Telephones.MobileTelephoneNumber?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
                 }
                 catch
                 {
@@ -187,7 +188,7 @@ namespace PSTConverterWizard
                 str = str + ch.ToString();
                 try
                 {
-                    str = str + chr.ToString() + contact.ElectronicAddresses.Email1.EmailAddress + chr.ToString() + ch.ToString();
+                    str = str + chr.ToString() + contact.ElectronicAddresses.Email1.EmailAddress?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
                 }
                 catch
                 {
@@ -227,9 +228,9 @@ namespace PSTConverterWizard
                 str = str + ch.ToString();
                 try
                 {
-                    // Notes fill the last column, 78. Their text is placed between the quotes
-                    // exactly as stored.
-                    str = str + chr.ToString() + contact.PersonalInfo.Notes + chr.ToString() + ch.ToString();
+                    // Notes fill the last column, 78. Their quote marks are doubled, as in every
+                    // quoted field of the row, so commas and line breaks stay inside the field.
+                    str = str + chr.ToString() + contact.PersonalInfo.Notes?.Replace("\"", "\"\"") + chr.ToString() + ch.ToString();
                 }
                 catch
                 {

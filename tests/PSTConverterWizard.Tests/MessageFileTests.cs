@@ -148,6 +148,54 @@ namespace PSTConverterWizard.Tests
             Assert.Contains("Room 4", One(dir, "TreeLP\t109TreeLP\t119"));
         }
 
+        /// <summary>The quoted fields of one row, read as CSV (quotes doubled inside a field).</summary>
+        static string[] CsvFields(string row)
+        {
+            using (var parser = new Microsoft.VisualBasic.FileIO.TextFieldParser(new StringReader(row)))
+            {
+                parser.SetDelimiters(",");
+                parser.HasFieldsEnclosedInQuotes = true;
+                parser.TrimWhiteSpace = false;
+                return parser.ReadFields();
+            }
+        }
+
+        [Fact]
+        public void CsvFieldsKeepQuotesCommasAndLineBreaks()
+        {
+            string dir = WizardHarness.NewFolder();
+            string store = Path.Combine(dir, "quotes.pst");
+            File.WriteAllText(store, "<store name=\"q\"><folder name=\"\" class=\"\">"
+                + "<folder name=\"Inbox\" class=\"IPF.Note\"><item class=\"IPM.Note\"><Subject>The \"big\" plan</Subject>"
+                + "<SenderEmailAddress>ann@example.org</SenderEmailAddress><DisplayTo>\"Stone, Bob\" &lt;bob@example.org&gt;</DisplayTo>"
+                + "<DisplayCc>carol@example.org</DisplayCc><Body>Hi</Body></item></folder>"
+                + "<folder name=\"Contacts\" class=\"IPF.Contact\"><item class=\"IPM.Contact\"><Subject>Ann Lee</Subject>"
+                + "<NameInfo.GivenName>Ann \"Annie\"</NameInfo.GivenName><Body>Call \"Bob\", then lunch\nback at 2</Body>"
+                + "<ElectronicAddresses.Email1.EmailAddress>ann@example.org</ElectronicAddresses.Email1.EmailAddress></item></folder>"
+                + "<folder name=\"Calendar\" class=\"IPF.Appointment\"><item class=\"IPM.Appointment\"><Subject>Meet \"us\"</Subject>"
+                + "<Location>Room \"4\", 2nd floor</Location><StartDate>2024-03-05T10:00:00</StartDate></item></folder>"
+                + "</folder></store>");
+            using (WizardHarness h = new WizardHarness())
+                h.Convert(14, Path.Combine(dir, "out"), new[] { store });
+            // Rows follow the header, each after the row separator key.
+            string[] Row(string name) => CsvFields(One(dir, name).Split(new[] { "TreeLP\t38" }, StringSplitOptions.None)[1]);
+
+            string[] mail = Row("TreeLP\t122TreeLP\t119");
+            Assert.Equal(7, mail.Length);
+            Assert.Equal("The \"big\" plan", mail[1]);
+            Assert.Equal("\"Stone, Bob\" <bob@example.org>", mail[4]);
+            Assert.Equal("carol@example.org", mail[5]);
+            string[] contact = Row("TreeLP\t118TreeLP\t119");
+            Assert.Equal(79, contact.Length);
+            Assert.Equal("Ann \"Annie\"", contact[1]);
+            Assert.Equal("ann@example.org", contact[57]);
+            Assert.Equal("Call \"Bob\", then lunch\nback at 2", contact[77]);
+            string[] appointment = Row("TreeLP\t109TreeLP\t119");
+            Assert.Equal(13, appointment.Length);
+            Assert.Equal("Meet \"us\"", appointment[0]);
+            Assert.Equal("Room \"4\", 2nd floor", appointment[10]);
+        }
+
         [Fact]
         public void MboxFilesGoToTheMailClientProfile()
         {
