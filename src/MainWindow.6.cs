@@ -271,7 +271,7 @@ namespace PSTConverterWizard
                     }
                     else
                     {
-                        if (String.Compare(sFolderDisplayName, Program.RM.GetString("TreeLP	9"), true) == -1 && String.Compare(sFolderDisplayName, Program.RM.GetString("TreeLP	10"), true) == -1 && String.Compare(sFolderDisplayName, Program.RM.GetString("TreeLP	11"), true) == -1)
+                        if (String.Compare(sFolderDisplayName, Program.RM.GetString("TreeLP	9"), true) != 0 && String.Compare(sFolderDisplayName, Program.RM.GetString("TreeLP	10"), true) != 0 && String.Compare(sFolderDisplayName, Program.RM.GetString("TreeLP	11"), true) != 0)
                         {
                             string file_PathRead = sFolderDisplayName;
                             folderPath = folderPath + '\\' + file_PathRead;

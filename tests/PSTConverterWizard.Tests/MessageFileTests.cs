@@ -64,6 +64,27 @@ namespace PSTConverterWizard.Tests
             Assert.Contains("<b>noon</b>", MimeMessage.Load(Files(dir, "Lunch on Friday*").Single()).HtmlBody);
         }
 
+        [Fact]
+        public void SubfolderOptionGivesEveryFolderItsOwnDirectory()
+        {
+            string dir = WizardHarness.NewFolder();
+            string store = Path.Combine(dir, "work.pst");
+            // "Work" sorts after the special folder names, "Inbox" before them.
+            File.WriteAllText(store, File.ReadAllText(WizardHarness.CopyData("example.pst", dir)).Replace("\"Projects\"", "\"Work\""));
+            using (WizardHarness h = new WizardHarness())
+            {
+                h.AddStores(store);
+                h.Next();
+                h.Tick();
+                h.Next();
+                h.ChooseDestination(1, Path.Combine(dir, "out"));
+                h.Ui(() => h.Get<System.Windows.Forms.CheckBox>("createSubfolderCheckBox").Checked = true);
+                h.Run();
+            }
+            Assert.Equal("Inbox", Path.GetFileName(Path.GetDirectoryName(Files(dir, "Quarterly report*.eml").Single())));
+            Assert.Equal("Work", Path.GetFileName(Path.GetDirectoryName(Files(dir, "Project kickoff*.eml").Single())));
+        }
+
         static string[] MboxSubjects(string file)
         {
             using (var stream = File.OpenRead(file))
