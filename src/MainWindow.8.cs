@@ -52,10 +52,11 @@ namespace PSTConverterWizard
                     if (officeMissing)
                     {
                         string installMessage = LocalizedStrings.StringTable.GetString(19774);
+                        // Returning here skips the file loop, the CloseWord call and the
+                        // completion branch, so the convert button is re-enabled first.
+                        this.resetStatus();
                         MainWindow.TopMostMessageBox.Show(installMessage, appCaption);
 
-                        // Returning here skips the file loop, the CloseWord call and the
-                        // completion branch that re-enables the convert button.
                         return;
                     }
                 }
@@ -269,6 +270,7 @@ namespace PSTConverterWizard
                     if (officeMissing)
                     {
                         string installMessage = LocalizedStrings.StringTable.GetString(19774);
+                        this.resetStatus();
                         DialogResult installResult = MainWindow.TopMostMessageBox.Show(
                             installMessage, appCaption);
 
@@ -399,10 +401,16 @@ namespace PSTConverterWizard
                     {
                         conversionActive = false;
                         outputDeleted = true;
-                        // The recursive delete removes the output folder and everything in it,
-                        // including results written before the stop. If it throws, the recursive
-                        // call on the next line does not run.
-                        Directory.Delete(outputPathBox.Text, true);
+                        // Directory.Delete without the recursive flag removes only an empty
+                        // folder, so files already in the chosen folder stay; its error is
+                        // swallowed and the restart goes ahead.
+                        try
+                        {
+                            Directory.Delete(outputPathBox.Text);
+                        }
+                        catch
+                        {
+                        }
                         // Restarts the same export from the beginning with conversionActive
                         // cleared.
                         this.ExportPstToWordFormatAlt();
@@ -447,6 +455,7 @@ namespace PSTConverterWizard
                     if (officeMissing)
                     {
                         string installMessage = LocalizedStrings.StringTable.GetString(19774);
+                        this.resetStatus();
                         DialogResult installResult = MainWindow.TopMostMessageBox.Show(
                             installMessage, appCaption);
 
@@ -573,9 +582,14 @@ namespace PSTConverterWizard
                     {
                         conversionActive = false;
                         outputDeleted = true;
-                        // Unlike the non-recursive delete used by several other methods, this call
-                        // removes a folder even when it still has content.
-                        Directory.Delete(outputPathBox.Text, true);
+                        // As in the other methods, only an empty folder is removed.
+                        try
+                        {
+                            Directory.Delete(outputPathBox.Text);
+                        }
+                        catch
+                        {
+                        }
                         this.ExportPstToWordFormatWithOpen();
                     }
                     catch
