@@ -1689,7 +1689,7 @@ namespace PSTConverterWizard
                                                         try
                                                         {
                                                             DateTime endDate = Convert.ToDateTime(calendar_1.EndDate);
-                                                            object secondDocumentEndDate = secondDocument.ReplaceItemValue(Program.RM.GetString("TreeLP	51"), endDate);
+                                                            object secondDocumentEndDate = secondDocument.ReplaceItemValue(Program.RM.GetString("TreeLP	78"), endDate);
                                                         }
                                                         catch
                                                         { }

@@ -40,6 +40,9 @@ namespace PSTConverterWizard.Tests
             Assert.EndsWith("\\Calendar", (string)meeting.Attribute("folder"));
             foreach (string text in new[] { "Room 4", "2024-03-05T10:00:00", "2024-03-05T11:00:00", "Weekly status." })
                 Assert.True(has(meeting, text), text);
+            // The end date has the field after the four start fields, not a contact's given-name field.
+            Assert.Contains("2024-03-05T11:00:00", meeting.Elements("item").Single(i => (string)i.Attribute("name") == "TreeLP\t78").Value);
+            Assert.DoesNotContain(meeting.Elements("item"), i => (string)i.Attribute("name") == "TreeLP\t51");
 
             // Contacts go to the store's second database, its contacts database.
             XElement contact = doc("Ann Lee");
