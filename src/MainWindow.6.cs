@@ -442,6 +442,8 @@ namespace PSTConverterWizard
                                 mbar_Form_Update(0);
                                 lbl_Form_Labels(folderInfo.DisplayName);
                                 folderMessageCollection = folderInfo.GetContents(true);
+                                // The whole folder is read at once, so this pass is the last.
+                                iStart = iCount;
                             }
                             else
                                 folderMessageCollection = folderInfo.GetContents(iStart, 100);
