@@ -196,16 +196,23 @@ namespace PSTConverterWizard
                         pstMbox = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 
                         // The source store is released right after its folder tree has been walked
-                        // into the target folder.
-                        ReadFolderStructure(0, pstMbox.RootFolder, pstMbox, srcFldrInfo, "", srcMboxFiles[i].ToString(), "", null,null);
-
-                        pstMbox.Dispose();
+                        // into the target folder, or has failed to.
+                        try
+                        {
+                            ReadFolderStructure(0, pstMbox.RootFolder, pstMbox, srcFldrInfo, "", srcMboxFiles[i].ToString(), "", null,null);
+                        }
+                        finally
+                        {
+                            pstMbox.Dispose();
+                        }
 
                         
                         if (conversionActive == true) break;
                     }
-                    catch
+                    catch (Exception exp)
                     {
+                        // A source that fails to open or convert is reported, and the batch goes on.
+                        TopMostMessageBox.Show(srcMboxFiles[i].ToString() + "\n\n" + exp.Message, appCaption);
                     }
                 
                 }
@@ -216,7 +223,7 @@ namespace PSTConverterWizard
                 if (conversionActive == false)
                 {
                     string strmsg;
-                    if (isCancelled == true) strmsg = "Mail messages are converted into multiple .pst files for selected mbox files at Mbox file(s) location.";
+                    if (splitBySizeCheckBox.Checked == true) strmsg = "Mail messages are converted into multiple .pst files for selected mbox files at Mbox file(s) location.";
                     else strmsg = "Mail messages are converted into new .pst file at Mbox file(s) location.";
 
                     string fpath;

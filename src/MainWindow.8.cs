@@ -1079,8 +1079,9 @@ namespace PSTConverterWizard
 
                 while (i < srcMboxFiles.Count)
                 {
-                    // The per-file try means a file that fails to open or convert is skipped
-                    // without ending the run. The break statements inside it still leave the loop.
+                    // The per-file try means a file that fails to open or convert is reported and
+                    // skipped without ending the run. The break statements inside it still leave
+                    // the loop.
                     try
                     {
                         bool flag = isCancelled;
@@ -1115,21 +1116,27 @@ namespace PSTConverterWizard
                                 DirectoryInfo targetDirectory =
                                     Directory.CreateDirectory(targetPath);
                                 // outputFolder is set to the output root plus the source file
-                                // name, and File.Create makes an empty file at that path.
+                                // name, and File.Create makes an empty file at that path and
+                                // closes it again.
                                 outputFolder = outputPathBox.Text + '\\' + fileName;
-                                File.Create(outputFolder);
+                                File.Create(outputFolder).Dispose();
                             }
                         }
 
                         PersonalStorage storage = null;
                         storage =
                             PersonalStorage.FromFile(srcMboxFiles[i].ToString());
-                        this.ReadFolderStructure(12, storage.RootFolder,
-                            storage, null, targetPath,
-                            srcMboxFiles[i].ToString(), "", null, null);
-                        // Dispose runs only if ReadFolderStructure returns normally; an exception
-                        // jumps straight to the empty catch.
-                        storage.Dispose();
+                        // Dispose runs whether ReadFolderStructure returns normally or throws.
+                        try
+                        {
+                            this.ReadFolderStructure(12, storage.RootFolder,
+                                storage, null, targetPath,
+                                srcMboxFiles[i].ToString(), "", null, null);
+                        }
+                        finally
+                        {
+                            storage.Dispose();
+                        }
                         flag = conversionActive;
 
                         if (flag)
@@ -1137,8 +1144,10 @@ namespace PSTConverterWizard
                             break;
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        // The failing file is reported before the run goes on with the next one.
+                        MainWindow.TopMostMessageBox.Show(srcMboxFiles[i].ToString() + "\n\n" + ex.Message, appCaption);
                     }
 
                     ++i;

@@ -62,6 +62,22 @@ namespace PSTConverterWizard.Tests
         }
 
         [Fact]
+        public void ASourceThatFailsIsReportedAndTheOthersAreCopied()
+        {
+            string dir = WizardHarness.NewFolder();
+            string broken = Path.Combine(dir, "broken.pst");
+            File.WriteAllText(broken, "not a store");
+            string output = Path.Combine(dir, "out.pst");
+            using (WizardHarness h = new WizardHarness())
+            {
+                h.Convert(4, output, new[] { broken, WizardHarness.CopyData("example.pst", dir) });
+                Assert.Equal(2, h.Messages.Count);
+                Assert.StartsWith(broken.Replace('/', '\\') + "\n\n", h.Messages[0]);
+            }
+            Assert.Contains("example/13932/Inbox=2", Folders(XDocument.Load(output)));
+        }
+
+        [Fact]
         public void SplitGivesEachSourceStoreItsOwnNewStore()
         {
             string dir = WizardHarness.NewFolder();
