@@ -337,7 +337,18 @@ namespace PSTConverterWizard
 
                     currentPstPath = newFilePath;
 
-                    currentStorage = PersonalStorage.Create(newFilePath, FileFormatVersion.Unicode);
+                    try
+                    {
+                        currentStorage = PersonalStorage.Create(newFilePath, FileFormatVersion.Unicode);
+                    }
+                    catch (Exception exp)
+                    {
+                        // The old store is closed already, so the run stops with the error shown
+                        // rather than writing on into it.
+                        isCancelled = true;
+                        TopMostMessageBox.Show(exp.Message, appCaption);
+                        return;
+                    }
                     string destInnerFileName = pstDisplayName + "_" + splitCounter;
                     currentStorage.Store.ChangeDisplayName(destInnerFileName);
 
@@ -356,7 +367,9 @@ namespace PSTConverterWizard
                     {
                         //Create desiredfolders
 
-                        FolderInfo srcFldrInfo = currentStorage.RootFolder.AddSubFolder(srcFldrName);
+                        // In per-file mode the tree sits straight under the root, as in
+                        // ConvertMboxFiles, so no source-named folder is added there.
+                        FolderInfo srcFldrInfo = splitBySizeCheckBox.Checked ? currentStorage.RootFolder : currentStorage.RootFolder.AddSubFolder(srcFldrName);
 
                         // If adding the subfolder fails, folderInfo_Write still points into the
                         // disposed store, and the path rebuild below is likely to fail into its
@@ -399,16 +412,17 @@ namespace PSTConverterWizard
                                 if (subFI == null)
                                 {
                                     // Only the last segment takes the source's container class. A
-                                    // class starting with note gives a note folder, an exact task
-                                    // gives a task folder, and anything else gives a plain folder.
-                                    if (folderInfo.ContainerClass.IndexOf("note", 0) == 0)
+                                    // class starting with IPF.StickyNote gives a note folder, an
+                                    // exact IPF.Task gives a task folder, and anything else gives a
+                                    // plain folder.
+                                    if (folderInfo.ContainerClass.IndexOf("IPF.StickyNote", 0) == 0)
                                     {
-                                        FolderInfo subFolderInfo = folderInfo_Write.AddSubFolder(MainFolderPath, "note");
+                                        FolderInfo subFolderInfo = folderInfo_Write.AddSubFolder(MainFolderPath, "IPF.StickyNote");
                                         folderInfo_Write = subFolderInfo;
                                     }
-                                    else if (folderInfo.ContainerClass == "task")
+                                    else if (folderInfo.ContainerClass == "IPF.Task")
                                     {
-                                        FolderInfo subFolderInfo = folderInfo_Write.AddSubFolder(MainFolderPath, "task");
+                                        FolderInfo subFolderInfo = folderInfo_Write.AddSubFolder(MainFolderPath, "IPF.Task");
                                         folderInfo_Write = subFolderInfo;
                                     }
                                     else
