@@ -93,8 +93,14 @@ namespace PSTConverterWizard
 					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 					// Starts the walk at the storage root, with a null parent, an empty string and
 					// null for the last two arguments. Output for this file is placed under str.
-					ReadFolderStructure(16, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
-					pf.Dispose();
+					try
+					{
+						ReadFolderStructure(16, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+					}
+					finally
+					{
+						pf.Dispose();
+					}
 					
 					// A true conversionActive after a file is the restart signal that the else
 					// branch below handles. Breaking here skips the files that remain.
@@ -222,8 +228,14 @@ namespace PSTConverterWizard
 					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 					// Mode 17 selects the output handling inside ReadFolderStructure for this
 					// method.
-					ReadFolderStructure(17, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
-					pf.Dispose();
+					try
+					{
+						ReadFolderStructure(17, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+					}
+					finally
+					{
+						pf.Dispose();
+					}
 					
 					// A restart request aborts the rest of this pass and is handled after the
 					// loop.
@@ -335,8 +347,14 @@ namespace PSTConverterWizard
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
 					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 					// Mode 18 is passed with the same root-folder arguments as the other modes.
-					ReadFolderStructure(18, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
-					pf.Dispose();
+					try
+					{
+						ReadFolderStructure(18, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+					}
+					finally
+					{
+						pf.Dispose();
+					}
 					
 					if (conversionActive)
 					{
@@ -446,10 +464,16 @@ namespace PSTConverterWizard
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
 					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
-					// Mode 19 is passed to the walk. The storage is disposed only after the walk
-					// returns.
-					ReadFolderStructure(19, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
-					pf.Dispose();
+					// Mode 19 is passed to the walk. The storage is disposed once the walk
+					// returns or throws.
+					try
+					{
+						ReadFolderStructure(19, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+					}
+					finally
+					{
+						pf.Dispose();
+					}
 					
 					if (conversionActive)
 					{
@@ -554,8 +578,14 @@ namespace PSTConverterWizard
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
 					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 					// Mode 2 is passed to ReadFolderStructure for each opened storage.
-					ReadFolderStructure(2, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
-					pf.Dispose();
+					try
+					{
+						ReadFolderStructure(2, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+					}
+					finally
+					{
+						pf.Dispose();
+					}
 					
 					if (conversionActive)
 					{
@@ -661,8 +691,14 @@ namespace PSTConverterWizard
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
 					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 					// Mode 1 is passed to the walk for each source file in list order.
-					ReadFolderStructure(1, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
-					pf.Dispose();
+					try
+					{
+						ReadFolderStructure(1, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+					}
+					finally
+					{
+						pf.Dispose();
+					}
 					
 					if (conversionActive)
 					{
@@ -781,8 +817,14 @@ namespace PSTConverterWizard
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
 					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 					// Mode 5 is passed to the walk, which runs after the converter setup above.
-					ReadFolderStructure(5, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
-					pf.Dispose();
+					try
+					{
+						ReadFolderStructure(5, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+					}
+					finally
+					{
+						pf.Dispose();
+					}
 					
 					if (conversionActive)
 					{
@@ -891,8 +933,14 @@ namespace PSTConverterWizard
 					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 					// Mode 6 is passed to the walk, with this file's destination folder as the
 					// output base.
-					ReadFolderStructure(6, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
-					pf.Dispose();
+					try
+					{
+						ReadFolderStructure(6, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+					}
+					finally
+					{
+						pf.Dispose();
+					}
 					
 					if (conversionActive)
 					{

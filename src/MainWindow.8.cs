@@ -116,15 +116,21 @@ namespace PSTConverterWizard
 
                     PersonalStorage storage = null;
                     // The storage is opened per file and disposed once ReadFolderStructure
-                    // returns, so normally only one mailbox is open at a time.
+                    // returns or throws, so only one mailbox is open at a time.
                     storage =
                         PersonalStorage.FromFile(srcMboxFiles[i].ToString());
                     // Mode 7 picks this method's output handling in ReadFolderStructure. The null
                     // and empty-string arguments are the same in every export method here.
-                    this.ReadFolderStructure(7, storage.RootFolder,
-                        storage, null, targetPath,
-                        srcMboxFiles[i].ToString(), "", null, null);
-                    storage.Dispose();
+                    try
+                    {
+                        this.ReadFolderStructure(7, storage.RootFolder,
+                            storage, null, targetPath,
+                            srcMboxFiles[i].ToString(), "", null, null);
+                    }
+                    finally
+                    {
+                        storage.Dispose();
+                    }
                     // If conversionActive is still set after a file, the loop breaks and control
                     // goes to the restart branch below instead of the report.
                     flag = conversionActive;
@@ -325,10 +331,16 @@ namespace PSTConverterWizard
                     // outer catch.
                     PersonalStorage storage = PersonalStorage.FromFile(srcMboxFiles[i].ToString
                         ());
-                    this.ReadFolderStructure(8, storage.RootFolder,
-                        storage, null, targetPath,
-                        srcMboxFiles[i].ToString(), "", null, null);
-                    storage.Dispose();
+                    try
+                    {
+                        this.ReadFolderStructure(8, storage.RootFolder,
+                            storage, null, targetPath,
+                            srcMboxFiles[i].ToString(), "", null, null);
+                    }
+                    finally
+                    {
+                        storage.Dispose();
+                    }
                     // The flag is tested only after the file has been fully processed and its
                     // storage disposed.
                     flag = conversionActive;
@@ -511,10 +523,16 @@ namespace PSTConverterWizard
                         PersonalStorage.FromFile(srcMboxFiles[i].ToString());
                     // Mode 20 is passed together with the same target and source path as the other
                     // Word exports.
-                    this.ReadFolderStructure(20, storage.RootFolder,
-                        storage, null, targetPath,
-                        srcMboxFiles[i].ToString(), "", null, null);
-                    storage.Dispose();
+                    try
+                    {
+                        this.ReadFolderStructure(20, storage.RootFolder,
+                            storage, null, targetPath,
+                            srcMboxFiles[i].ToString(), "", null, null);
+                    }
+                    finally
+                    {
+                        storage.Dispose();
+                    }
                     flag = conversionActive;
 
                     if (flag)
@@ -646,10 +664,16 @@ namespace PSTConverterWizard
                     storage =
                         PersonalStorage.FromFile(srcMboxFiles[i].ToString());
                     // Mode 3 output is written under the per-file folder created just above.
-                    this.ReadFolderStructure(3, storage.RootFolder,
-                        storage, null, targetPath,
-                        srcMboxFiles[i].ToString(), "", null, null);
-                    storage.Dispose();
+                    try
+                    {
+                        this.ReadFolderStructure(3, storage.RootFolder,
+                            storage, null, targetPath,
+                            srcMboxFiles[i].ToString(), "", null, null);
+                    }
+                    finally
+                    {
+                        storage.Dispose();
+                    }
                     flag = conversionActive;
 
                     if (flag)
@@ -786,10 +810,16 @@ namespace PSTConverterWizard
                         PersonalStorage.FromFile(srcMboxFiles[i].ToString());
                     // Mode 4 receives the folder chosen above, which is either the root output or
                     // a per-file folder.
-                    this.ReadFolderStructure(4, storage.RootFolder,
-                        storage, null, targetPath,
-                        srcMboxFiles[i].ToString(), "", null, null);
-                    storage.Dispose();
+                    try
+                    {
+                        this.ReadFolderStructure(4, storage.RootFolder,
+                            storage, null, targetPath,
+                            srcMboxFiles[i].ToString(), "", null, null);
+                    }
+                    finally
+                    {
+                        storage.Dispose();
+                    }
                     flag = conversionActive;
 
                     if (flag)
@@ -911,10 +941,16 @@ namespace PSTConverterWizard
                         Directory.CreateDirectory(targetPath);
                     PersonalStorage storage =
                         PersonalStorage.FromFile(srcMboxFiles[i].ToString());
-                    this.ReadFolderStructure(9, storage.RootFolder,
-                        storage, null, targetPath,
-                        srcMboxFiles[i].ToString(), "", null, null);
-                    storage.Dispose();
+                    try
+                    {
+                        this.ReadFolderStructure(9, storage.RootFolder,
+                            storage, null, targetPath,
+                            srcMboxFiles[i].ToString(), "", null, null);
+                    }
+                    finally
+                    {
+                        storage.Dispose();
+                    }
                     // A stop ends the loop before this file is archived, so its folder is left in
                     // place for the restart branch.
                     flag = conversionActive;

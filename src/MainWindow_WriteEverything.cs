@@ -305,10 +305,15 @@ namespace PSTConverterWizard
                             ps = PersonalStorage.FromFile(srcMboxFiles[n].ToString());
 
                             // Call the recursive function for export folders
-                            ReadFolderStructure(10, ps.RootFolder, ps, null, "", srcMboxFiles[n].ToString(), "", null, null);
-
-                            // Dispose the PST file
-                            ps.Dispose();
+                            try
+                            {
+                                ReadFolderStructure(10, ps.RootFolder, ps, null, "", srcMboxFiles[n].ToString(), "", null, null);
+                            }
+                            finally
+                            {
+                                // Dispose the PST file
+                                ps.Dispose();
+                            }
                             // If conversionActive is still set after the archive has been
                             // exported, the loop stops here and the restart branch after the loop
                             // takes over.
@@ -410,7 +415,7 @@ namespace PSTConverterWizard
         private void UploadPstToImap()
         {
             int LoopVar = 0;
-            ImapClient objMaildump;
+            ImapClient objMaildump = null;
             PersonalStorage pst;
             string NewNSFFile;
             Int32 LastIndex;
@@ -466,17 +471,17 @@ namespace PSTConverterWizard
                         // The mode value, the remote folder name, exchangeTargetFolder and the
                         // client are all passed to ReadFolderStructure, which starts at the
                         // archive's root folder.
-                        ReadFolderStructure(21, pst.RootFolder, pst, null, fetchus, srcMboxFiles[LoopVar].ToString(), "", exchangeTargetFolder, objMaildump);
-                        pst.Dispose();
+                        try
+                        {
+                            ReadFolderStructure(21, pst.RootFolder, pst, null, fetchus, srcMboxFiles[LoopVar].ToString(), "", exchangeTargetFolder, objMaildump);
+                        }
+                        finally
+                        {
+                            pst.Dispose();
+                        }
 
                         if (conversionActive)
                             break;
-                        try
-                        {
-                            objMaildump.Dispose();
-                        }
-                        catch
-                        { }
                     }
                     catch (Exception ex)
                     {
@@ -485,6 +490,17 @@ namespace PSTConverterWizard
                         MessageBox.Show(ex.Message);
                         resetStatus();
                         return;
+                    }
+                    finally
+                    {
+                        // The archive's client is disposed however its pass ends: done, cancelled,
+                        // restarted or failed.
+                        try
+                        {
+                            objMaildump.Dispose();
+                        }
+                        catch
+                        { }
                     }
                 }
 
@@ -574,8 +590,14 @@ namespace PSTConverterWizard
                         currentSourcePath = srcMboxFiles[fileCounter].ToString();
 
                         pst = PersonalStorage.FromFile(srcMboxFiles[fileCounter].ToString());
-                        ReadFolderStructure(11, pst.RootFolder, pst, null, "", srcMboxFiles[fileCounter].ToString(), "", exchangeTargetFolder, null);
-                        pst.Dispose();
+                        try
+                        {
+                            ReadFolderStructure(11, pst.RootFolder, pst, null, "", srcMboxFiles[fileCounter].ToString(), "", exchangeTargetFolder, null);
+                        }
+                        finally
+                        {
+                            pst.Dispose();
+                        }
                         if (conversionActive)
                             break;
                     }
