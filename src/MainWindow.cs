@@ -274,8 +274,8 @@ namespace PSTConverterWizard
 										{
 											sourceCombo.Enabled = false;
 											// Mode 18 has already disabled sourceCombo by this
-											// point, and it returns here with no worker when
-											// processingAllowed is false.
+											// point; when processingAllowed is false it enables it
+											// again and returns here with no worker.
 											if (!processingAllowed)
 											{
 												string messageBox =
@@ -285,6 +285,7 @@ namespace PSTConverterWizard
 												var resul6 = MessageBox.Show(messageBox,
 																				appCaption,
 																				msgbox, MessageBoxIcon.Exclamation);
+												sourceCombo.Enabled = true;
 												return;
 											}
 											else
@@ -299,6 +300,7 @@ namespace PSTConverterWizard
 												                 LocalizedStrings.StringTable.GetString(2133) + LocalizedStrings.StringTable.GetString(2348) +
 												                 strfilterdate;
 												FileStream outputFile = File.Create(outputFolder);
+												outputFile.Dispose();
 												outputFolder = outputRoot +
 												                 LocalizedStrings.StringTable.GetString(2133) + LocalizedStrings.StringTable.GetString(2348) +
 												                 strfilterdate + LocalizedStrings.StringTable.GetString(2367);
@@ -376,6 +378,11 @@ namespace PSTConverterWizard
 				// controls, and lets treeWorker rebuild the tree in the background.
 				if (wizardStep == 3)
 				{
+					// A tree walk still running from the last visit is stopped first, so that
+					// the worker can be started again.
+					confirmed = true;
+					while (treeWorker.IsBusy)
+						Application.DoEvents();
 					confirmed = false;
 					if (rootNode != null)
 						rootNode.Nodes.Clear();
