@@ -201,9 +201,10 @@ namespace PSTConverterWizard
                             }
 
                         }
-                        catch (System.Exception)
+                        catch (System.Exception ex)
                         {
-
+                            // The folder's items cannot be uploaded without it, so the error is shown.
+                            TopMostMessageBox.Show(ex.Message, appCaption);
                         }
                     }
                 }
@@ -293,9 +294,10 @@ namespace PSTConverterWizard
                                 if (Directory.Exists(strFolderPath_For_Office365))
                                 {
                                     var iCount = 1;
+                                    var sBasePath = strFolderPath_For_Office365;
                                     do
                                     {
-                                        strFolderPath_For_Office365 += iCount.ToString();
+                                        strFolderPath_For_Office365 = sBasePath + iCount.ToString();
                                         iCount++;
                                     }
                                     while (Directory.Exists(strFolderPath_For_Office365) && iCount < 200);
@@ -1837,7 +1839,7 @@ namespace PSTConverterWizard
                                                             try
                                                             {
                                                                 NotesEmbeddedObject oEmbed = (NotesEmbeddedObject)rtitem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", locDoc, Program.RM.GetString("TreeLP	94"));
-                                                                File.Delete(sAttachments);
+                                                                File.Delete(locDoc);
                                                             }
                                                             catch
                                                             {
@@ -2170,6 +2172,7 @@ namespace PSTConverterWizard
                                                     {
                                                         clientImap = new ImapClient("outlook.office365.com", 993, imapUserName, imapPassword);
                                                         clientImap.SecurityOptions = SecurityOptions.SSLAuto;
+                                                        activeImapClient = clientImap;
                                                     }
                                                     catch
                                                     { }
@@ -2224,6 +2227,9 @@ namespace PSTConverterWizard
                         }
                     }
                 }
+                // A mode 12 stream opened for a folder with nothing to write is closed as well.
+                if (fs != null)
+                    fs.Close();
 
 
                 if (folderInfo_Read.HasSubFolders == false)
@@ -2242,7 +2248,8 @@ namespace PSTConverterWizard
 
                             try
                             {
-                                FolderInfo folderInfoSub = folderInfo_Read.GetSubFolder(folderInfo1.DisplayName);
+                                // Walked as enumerated: a lookup by name finds only the first of two namesakes.
+                                FolderInfo folderInfoSub = folderInfo1;
                                 ReadFolderStructure(iSavingType, folderInfoSub, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder, clientImap);
                             }
                             catch
@@ -2259,7 +2266,8 @@ namespace PSTConverterWizard
 
                             try
                             {
-                                FolderInfo folderInfoSub = folderInfo_Read.GetSubFolder(folderInfo1.DisplayName);
+                                // Walked as enumerated: a lookup by name finds only the first of two namesakes.
+                                FolderInfo folderInfoSub = folderInfo1;
                                 ReadFolderStructure(iSavingType, folderInfoSub, pst, folderInfo_Write, folderPath, strTreePath, strCurrentFolder, parentOffice365Folder, clientImap);
                             }
                             catch
