@@ -136,6 +136,7 @@ namespace PSTConverterWizard
             {
                 Process cmdkill = Process.Start(LocalizedStrings.StringTable.GetString(20713), processArguments);
                 cmdkill.WaitForExit();
+                cmdkill.Dispose();
 
                 bool buttonflag = PSTMergeWizard();
                 bool com = ResetFormState();
@@ -219,11 +220,12 @@ namespace PSTConverterWizard
                         // Reads the node that Add1 just stored, which is only valid because Invoke
                         // returned after Add1 ran.
                         TreeNode node1 = lastAddedNode;
+                        PersonalStorage thePst = null;
                         try
                         {
                             // A file that fails to open or read keeps its file node with no
                             // folders under it, because the exception is swallowed.
-                            PersonalStorage thePst = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(sPath1);
+                            thePst = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(sPath1);
                             if (thePst.RootFolder.DisplayName.Length == 0)
                                 rootFolderName = LocalizedStrings.StringTable.GetString(13932);
                             else
@@ -234,6 +236,9 @@ namespace PSTConverterWizard
                         }
                         catch
                         {
+                            // A store that opened but could not be read is released too.
+                            if (thePst != null)
+                                thePst.Dispose();
                         }
                     }
                 }
@@ -242,6 +247,9 @@ namespace PSTConverterWizard
                 string[] directoryArray = Directory.GetDirectories(sPath, LocalizedStrings.StringTable.GetString(20783), SearchOption.TopDirectoryOnly);
                 for (int i = 0; i < directoryArray.Length; i++)
                 {
+                    // As with the files above, a set confirmed flag stops the scan.
+                    if (confirmed)
+                        break;
                     sPath1 = directoryArray[i];
                     string folderName = string.Empty;
                     int pos = sPath1.ToString().LastIndexOf('\\');
@@ -338,14 +346,14 @@ namespace PSTConverterWizard
 
                 TreeNode node = null;
                 // Reuses an existing child with the same label instead of adding a duplicate; in
-                // that case lastAddedNode is not updated.
+                // that case lastAddedNode is pointed at the reused node.
                 if (!parentNode.Nodes.ContainsKey(folderName))
                 {
                     folderTree.Invoke(new Add(Add1), new object[] { parentNode, folderName, imageIndex, imageIndex });
                     node = lastAddedNode;
                 }
                 else
-                    node = parentNode.Nodes[folderName];
+                    node = lastAddedNode = parentNode.Nodes[folderName];
 
                 if (hasMore)
                 {
@@ -449,9 +457,10 @@ namespace PSTConverterWizard
 
                                 folderTree.Invoke(new Add(Add1), new object[] { node, path, 19, 20 });
                                 TreeNode node1 = lastAddedNode;
+                                PersonalStorage thePst = null;
                                 try
                                 {
-                                    PersonalStorage thePst = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(strFileName);
+                                    thePst = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(strFileName);
                                     if (thePst.RootFolder.DisplayName.Length == 0)
                                         rootFolderName = LocalizedStrings.StringTable.GetString(13932);
                                     else
@@ -463,6 +472,8 @@ namespace PSTConverterWizard
 
                                 catch
                                 {
+                                    if (thePst != null)
+                                        thePst.Dispose();
                                 }
                             }
                         }
@@ -505,8 +516,8 @@ namespace PSTConverterWizard
                     // nested nodes, and nodes are reused only when name and count both match.
                     BuildFolderPath(string.Concat(ds), node, folderInfo);
 
-                    // Subfolders attach to whatever Add1 created last, which is the node for this
-                    // folder only when BuildFolderPath added a new one.
+                    // Subfolders attach to the node BuildFolderPath added or reused for this
+                    // folder.
                     node = lastAddedNode;
                     if ((!folderInfo.HasSubFolders))
                     {
@@ -529,9 +540,9 @@ namespace PSTConverterWizard
                             {
                                 try
                                 {
-                                    // Each subfolder is fetched again by display name; if that
-                                    // lookup throws, the enumerated entry is used instead.
-                                    FolderInfo localFile = folderInfo.GetSubFolder(fInfo.DisplayName);
+                                    // Each subfolder is walked as enumerated, since a lookup by
+                                    // display name finds only the first of two namesakes.
+                                    FolderInfo localFile = fInfo;
                                     MakeTreeViewMenu(localFile, pst, node, nodepos);
                                 }
                                 catch { MakeTreeViewMenu(fInfo, pst, node, nodepos); }
