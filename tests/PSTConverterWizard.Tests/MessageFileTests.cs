@@ -169,16 +169,28 @@ namespace PSTConverterWizard.Tests
             Assert.Contains("Room 4", One(dir, "TreeLP\t109TreeLP\t119"));
         }
 
-        /// <summary>The quoted fields of one row, read as CSV (quotes doubled inside a field).</summary>
+        /// <summary>The fields of one row read as CSV: a quoted field may hold commas, line breaks and doubled quotes.</summary>
         static string[] CsvFields(string row)
         {
-            using (var parser = new Microsoft.VisualBasic.FileIO.TextFieldParser(new StringReader(row)))
+            var fields = new System.Collections.Generic.List<string>();
+            var field = new System.Text.StringBuilder();
+            bool quoted = false;
+            for (int i = 0; i < row.Length; i++)
             {
-                parser.SetDelimiters(",");
-                parser.HasFieldsEnclosedInQuotes = true;
-                parser.TrimWhiteSpace = false;
-                return parser.ReadFields();
+                if (quoted && row[i] == '"' && i + 1 < row.Length && row[i + 1] == '"')
+                    field.Append(row[++i]);
+                else if (row[i] == '"')
+                    quoted = !quoted;
+                else if (row[i] == ',' && !quoted)
+                {
+                    fields.Add(field.ToString());
+                    field.Clear();
+                }
+                else
+                    field.Append(row[i]);
             }
+            fields.Add(field.ToString());
+            return fields.ToArray();
         }
 
         [Fact]
