@@ -247,9 +247,8 @@ namespace PSTConverterWizard
 
         /// <summary>
         /// Follows the same steps as ExportPstToWordFormat but passes mode 8 to
-        /// ReadFolderStructure. Its restart branch deletes the output folder recursively with no
-        /// inner guard, so a failed delete skips the restart, and every exception in that branch is
-        /// swallowed.
+        /// ReadFolderStructure. Its restart branch removes the output folder only when it is empty,
+        /// and every exception in that branch is swallowed.
         /// </summary>
         private void ExportPstToWordFormatAlt()
         {
@@ -442,7 +441,7 @@ namespace PSTConverterWizard
 
         /// <summary>
         /// Same flow as ExportPstToWordFormatAlt, with mode 20 passed to ReadFolderStructure. It
-        /// has the same Word setup, recursive delete and silent catch on restart.
+        /// has the same Word setup, empty-folder delete and silent catch on restart.
         /// </summary>
         private void ExportPstToWordFormatWithOpen()
         {
@@ -1105,7 +1104,7 @@ namespace PSTConverterWizard
         /// <summary>
         /// Exports with mode 12 into a folder named from the file name plus entry 2367. The first
         /// time that folder is made, an empty file named after the source is also created at the
-        /// output root. Errors in one file are swallowed and the loop moves on.
+        /// output root. An error in one file is shown and the loop moves on.
         /// </summary>
         private void ExportPstToMboxFiles()
         {
