@@ -42,7 +42,7 @@ namespace PSTConverterWizard
 		/// methods, which differ only in the mode number passed and the method they call again on
 		/// restart.
 		/// </summary>
-		private void ExtractPstMode16() 
+		private void ExportPstToEmlWithSize() 
 		{
 			try
 			{
@@ -167,7 +167,7 @@ namespace PSTConverterWizard
 						}
 						// Restarts the whole mode from the first file in a nested call. This frame
 						// does nothing more once that call returns.
-						ExtractPstMode16();
+						ExportPstToEmlWithSize();
 					}
 					catch
 					{
@@ -185,10 +185,10 @@ namespace PSTConverterWizard
 			}
 		}
 		/// <summary>
-		/// Runs the same per-file export and restart cycle as ExtractPstMode16, passing mode 17 to
+		/// Runs the same per-file export and restart cycle as ExportPstToEmlWithSize, passing mode 17 to
 		/// the folder walk.
 		/// </summary>
-		private void ExtractPstMode17()
+		private void ExportPstToICalendar()
 		{
 			
 			try
@@ -292,7 +292,7 @@ namespace PSTConverterWizard
 						{
 						}
 						// The nested call repeats the full mode-17 export from the first file.
-						ExtractPstMode17();
+						ExportPstToICalendar();
 					}
 					catch
 					{
@@ -308,7 +308,7 @@ namespace PSTConverterWizard
 		/// <summary>
 		/// Runs the shared export cycle with mode 18.
 		/// </summary>
-		private void ExtractPstMode18() 
+		private void ExportPstToVCard() 
 		{
 			
 			try
@@ -408,9 +408,9 @@ namespace PSTConverterWizard
 						catch
 						{
 						}
-						// Re-enters ExtractPstMode18 from the top, so the file list is walked
+						// Re-enters ExportPstToVCard from the top, so the file list is walked
 						// again from index 0.
-						ExtractPstMode18();
+						ExportPstToVCard();
 					}
 					catch
 					{
@@ -426,7 +426,7 @@ namespace PSTConverterWizard
 		/// <summary>
 		/// Runs the shared export cycle with mode 19.
 		/// </summary>
-		private void ExtractPstMode19() 
+		private void ExportPstToCsv() 
 		{
 			
 			try
@@ -523,7 +523,7 @@ namespace PSTConverterWizard
 						{
 						}
 						// Restarts mode 19 from the first file after the output cleanup above.
-						ExtractPstMode19();
+						ExportPstToCsv();
 					}
 					catch
 					{
@@ -541,7 +541,7 @@ namespace PSTConverterWizard
 		/// <summary>
 		/// Runs the shared export cycle with mode 2.
 		/// </summary>
-		private void ExtractPstMode2() 
+		private void ExportPstToEml() 
 		{
 			
 			try
@@ -638,7 +638,7 @@ namespace PSTConverterWizard
 						{
 						}
 						// Re-runs mode 2 over every file after the restart flag has been cleared.
-						ExtractPstMode2();
+						ExportPstToEml();
 					}
 					catch
 					{
@@ -654,7 +654,7 @@ namespace PSTConverterWizard
 		/// <summary>
 		/// Runs the shared export cycle with mode 1.
 		/// </summary>
-		private void ExtractPstMode1() 
+		private void ExportPstToMsg() 
 		{
 			
 			try
@@ -751,7 +751,7 @@ namespace PSTConverterWizard
 						{
 						}
 						// Restarts mode 1 from the first file.
-						ExtractPstMode1();
+						ExportPstToMsg();
 					}
 					catch
 					{
@@ -768,7 +768,7 @@ namespace PSTConverterWizard
 		/// <summary>
 		/// Runs the shared export cycle with mode 5 after first preparing the PDF converter.
 		/// </summary>
-		private void ExtractPstMode5WithPdf() 
+		private void ExportPstToPdf() 
 		{
 			try
 			{
@@ -878,7 +878,7 @@ namespace PSTConverterWizard
 						}
 						// The retry runs from the top of this method, so a new converter is built
 						// before the files are walked again.
-						ExtractPstMode5WithPdf();
+						ExportPstToPdf();
 					}
 					catch
 					{
@@ -895,7 +895,7 @@ namespace PSTConverterWizard
         /// <summary>
         /// Runs the shared export cycle with mode 6.
         /// </summary>
-        private void ExtractPstMode6() 
+        private void ExportPstToTiff() 
 		{
 			
 			try
@@ -991,7 +991,7 @@ namespace PSTConverterWizard
 						}
 						// Restarts mode 6 from the first file once the output folder cleanup has
 						// been tried.
-						ExtractPstMode6();
+						ExportPstToTiff();
 					}
 					catch
 					{

@@ -1,7 +1,7 @@
 /*
  * Fills a tree view from Outlook storage files and wires the wizard's form events: closing, the
  * desktop output option, running the result helper and opening the website. FillTree runs off the
- * UI thread and adds every node through folderTree.Invoke(Add1). Add1 stores the new node in the
+ * UI thread and adds every node through folderTree.Invoke(AddTreeNode). AddTreeNode stores the new node in the
  * shared lastAddedNode field, which callers read right after Invoke returns. Folder mode walks
  * directories through ScanDirectory, while file mode loads each selected file. Both modes hand
  * each opened PersonalStorage to MakeTreeViewMenu, which recurses through its folders and places
@@ -138,7 +138,7 @@ namespace PSTConverterWizard
                 cmdkill.WaitForExit();
                 cmdkill.Dispose();
 
-                bool buttonflag = PSTMergeWizard();
+                bool buttonflag = ShowSourcePage();
                 bool com = ResetFormState();
             }
         }
@@ -160,7 +160,7 @@ namespace PSTConverterWizard
         /// Must run on the UI thread, which is why callers go through folderTree.Invoke; Invoke
         /// waits, so lastAddedNode is set before the caller reads it.
         /// </summary>
-        public void Add1(TreeNode treeNodes, string strSource, int iImage, int yImage)
+        public void AddTreeNode(TreeNode treeNodes, string strSource, int iImage, int yImage)
         {
             statusLabel.Text = strSource + LocalizedStrings.StringTable.GetString(20738);
             // The first node ever added becomes the root whatever treeNodes is, which lets
@@ -216,9 +216,9 @@ namespace PSTConverterWizard
                         {
                             folderName = sPath1.ToString().Substring(pos + 1);
                         }
-                        folderTree.Invoke(new Add(Add1), new object[] { parentNode, folderName, 19, 20 });
-                        // Reads the node that Add1 just stored, which is only valid because Invoke
-                        // returned after Add1 ran.
+                        folderTree.Invoke(new Add(AddTreeNode), new object[] { parentNode, folderName, 19, 20 });
+                        // Reads the node that AddTreeNode just stored, which is only valid because Invoke
+                        // returned after AddTreeNode ran.
                         TreeNode node1 = lastAddedNode;
                         PersonalStorage thePst = null;
                         try
@@ -277,7 +277,7 @@ namespace PSTConverterWizard
                         // empty branches never show in the tree.
                         if (checktrueflag)
                         {
-                            folderTree.Invoke(new Add(Add1), new object[] { parentNode, folderName, 6, 6 });
+                            folderTree.Invoke(new Add(AddTreeNode), new object[] { parentNode, folderName, 6, 6 });
                             TreeNode node = lastAddedNode;
                             ScanDirectory(sPath1, node);
                         }
@@ -349,7 +349,7 @@ namespace PSTConverterWizard
                 // that case lastAddedNode is pointed at the reused node.
                 if (!parentNode.Nodes.ContainsKey(folderName))
                 {
-                    folderTree.Invoke(new Add(Add1), new object[] { parentNode, folderName, imageIndex, imageIndex });
+                    folderTree.Invoke(new Add(AddTreeNode), new object[] { parentNode, folderName, imageIndex, imageIndex });
                     node = lastAddedNode;
                 }
                 else
@@ -409,9 +409,9 @@ namespace PSTConverterWizard
                 // the tree being empty.
                 if (filesChosen == false)
                 {
-                    folderTree.Invoke(new Add(Add1), new object[] { null, Environment.MachineName, 21, 21 });
+                    folderTree.Invoke(new Add(AddTreeNode), new object[] { null, Environment.MachineName, 21, 21 });
                     node = lastAddedNode;
-                    folderTree.Invoke(new Add(Add1), new object[] { node, strSourceDirectory, 0, 0 });
+                    folderTree.Invoke(new Add(AddTreeNode), new object[] { node, strSourceDirectory, 0, 0 });
                     node = lastAddedNode;
                     ScanDirectory(folderPathBox.Text, node);
                     SortAndExpandTree();
@@ -431,9 +431,9 @@ namespace PSTConverterWizard
                         if (pos != -1)
                         {
                             strSourceDirectory = fileArray[0].ToString().Substring(0, pos);
-                            folderTree.Invoke(new Add(Add1), new object[] { null, Environment.MachineName, 21, 21 });
+                            folderTree.Invoke(new Add(AddTreeNode), new object[] { null, Environment.MachineName, 21, 21 });
                             node = lastAddedNode;
-                            folderTree.Invoke(new Add(Add1), new object[] { node, strSourceDirectory, 0, 0 });
+                            folderTree.Invoke(new Add(AddTreeNode), new object[] { node, strSourceDirectory, 0, 0 });
                             node = lastAddedNode;
 
                             for (int i = 0; i < fileCount; i++)
@@ -455,7 +455,7 @@ namespace PSTConverterWizard
                                         path = path.Replace(LocalizedStrings.StringTable.GetString(21013), "");
                                 }
 
-                                folderTree.Invoke(new Add(Add1), new object[] { node, path, 19, 20 });
+                                folderTree.Invoke(new Add(AddTreeNode), new object[] { node, path, 19, 20 });
                                 TreeNode node1 = lastAddedNode;
                                 PersonalStorage thePst = null;
                                 try

@@ -226,7 +226,7 @@ namespace PSTConverterWizard
 
                 try
                 {
-                    LogWindowOpen(-1);
+                    ShowStoreProgress(-1);
 
                     // A failure anywhere from creating the session to parsing the version lands in
                     // the catch below. That catch shows a message, re-enables the form and returns

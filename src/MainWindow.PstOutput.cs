@@ -1,6 +1,6 @@
 /*
  * Converts each listed source mail store into .pst output with Aspose.Email, and builds quoted
- * comma-separated rows from messages and calendar items. ConvertMboxFiles either creates one
+ * comma-separated rows from messages and calendar items. ConvertPstToNewPst either creates one
  * output store up front and gives each source its own subfolder, or, when splitting is checked,
  * creates a fresh store per source file, then hands ReadFolderStructure the source root and the
  * target folder. CheckPstSize reads the shared currentPstPath, outputPath, pstDisplayName and
@@ -95,7 +95,7 @@ namespace PSTConverterWizard
         /// it, then reports the result and opens the output folder. The per-file try lets one
         /// failing source be skipped without stopping the others.
         /// </summary>
-        private void ConvertMboxFiles()
+        private void ConvertPstToNewPst()
         {
             
             try
@@ -274,7 +274,7 @@ namespace PSTConverterWizard
                         conversionActive = false;
                         outputDeleted = true;
                         File.Delete(outputPath);
-                        ConvertMboxFiles();
+                        ConvertPstToNewPst();
                     }
                     catch { }
                 }
@@ -355,7 +355,7 @@ namespace PSTConverterWizard
                     string srcFldrName = string.Empty;
 
                     // Derives the top-level folder name from the current source path the same way
-                    // ConvertMboxFiles does, so the new file mirrors the original layout.
+                    // ConvertPstToNewPst does, so the new file mirrors the original layout.
                     int spPos = currentSourcePath.LastIndexOf('\\');
                     if (spPos != -1)
                     {
@@ -368,7 +368,7 @@ namespace PSTConverterWizard
                         //Create desiredfolders
 
                         // In per-file mode the tree sits straight under the root, as in
-                        // ConvertMboxFiles, so no source-named folder is added there.
+                        // ConvertPstToNewPst, so no source-named folder is added there.
                         FolderInfo srcFldrInfo = splitBySizeCheckBox.Checked ? currentStorage.RootFolder : currentStorage.RootFolder.AddSubFolder(srcFldrName);
 
                         // If adding the subfolder fails, folderInfo_Write still points into the

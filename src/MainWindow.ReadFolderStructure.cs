@@ -441,8 +441,8 @@ namespace PSTConverterWizard
                         {
                             if (b_Demo_Version_iSavingStatus || checkBox_Office365_UseRestAPI.Checked)
                             {
-                                mbar_Form_Update(0);
-                                lbl_Form_Labels(folderInfo.DisplayName);
+                                ShowItemCount(0);
+                                ShowFolderName(folderInfo.DisplayName);
                                 folderMessageCollection = folderInfo.GetContents(true);
                                 // The whole folder is read at once, so this pass is the last.
                                 iStart = iCount;
@@ -460,7 +460,7 @@ namespace PSTConverterWizard
                                         break;
                                     iIteration++;
 
-                                    mbar_Form_Update(iIteration);
+                                    ShowItemCount(iIteration);
 
                                     MapiMessage eMail_msg = pst.ExtractMessage(messageInfo);
 

@@ -86,14 +86,14 @@ namespace PSTConverterWizard
             // Mono first stacks the bottom panel over the page's buttons; raise them again.
             foreach (Control button in new Control[] { Switchbtnaddfolder, Nextbtnfile, actionButton })
                 button.BringToFront();
-            PSTMergeWizard();
+            ShowSourcePage();
             ResetFormState();
         }
 
         /// <summary>
         /// Back to the first page, the choice of the source stores.
         /// </summary>
-        private bool PSTMergeWizard()
+        private bool ShowSourcePage()
         {
             wizardStep = 2;
             SelectTab(wizardStep);
@@ -243,25 +243,20 @@ namespace PSTConverterWizard
             workerThread = null;
         }
 
-        private void mbar_Form_Update(int itemCount)
+        private void ShowItemCount(int itemCount)
         {
             Invoke(new MethodInvoker(delegate { Lblprogressinfo.Text = itemCount.ToString(); }));
         }
 
-        private void lbl_Form_Labels(string folderName)
+        private void ShowFolderName(string folderName)
         {
             Invoke(new MethodInvoker(delegate { label8.Text = folderName; }));
-        }
-
-        private void LogWindowOpen(int state)
-        {
-            ExportAllToCsvCC(state);
         }
 
         /// <summary>
         /// -1 when a store starts, -2 when its output is written.
         /// </summary>
-        private void ExportAllToCsvCC(int state)
+        private void ShowStoreProgress(int state)
         {
             Invoke(new MethodInvoker(delegate
             {

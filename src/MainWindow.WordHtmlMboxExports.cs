@@ -961,9 +961,9 @@ namespace PSTConverterWizard
 
                     try
                     {
-                        // ExportAllToCsvCC is called with -1 before archiving and with -2 only
+                        // ShowStoreProgress is called with -1 before archiving and with -2 only
                         // after the archive has been written.
-                        this.ExportAllToCsvCC(-1);
+                        this.ShowStoreProgress(-1);
                         Chilkat.Tar tarArchive = new Chilkat.Tar();
                         // If UnlockComponent or AddDirRoot fails, the archive is not written and
                         // the per-file folder is kept; no message is shown for these failures.
@@ -1007,7 +1007,7 @@ namespace PSTConverterWizard
 
                                 if (!flag)
                                 {
-                                    this.ExportAllToCsvCC(-2);
+                                    this.ShowStoreProgress(-2);
                                     // The per-file folder is deleted only after WriteTarGz reports
                                     // success, so a failed write leaves the unpacked output on
                                     // disk.

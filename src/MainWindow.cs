@@ -195,12 +195,12 @@ namespace PSTConverterWizard
 										    operationMode == 2)
 										{
 											workerThread =
-												new Thread(ExtractPstMode2);
+												new Thread(ExportPstToEml);
 										}
 										else if (operationMode == 0)
 										{
 											workerThread =
-												new Thread(ExtractPstMode1);
+												new Thread(ExportPstToMsg);
 										}
 										else if (operationMode == 3)
 										{
@@ -210,7 +210,7 @@ namespace PSTConverterWizard
 										else if (operationMode == 5)
 										{
 											workerThread =
-												new Thread(ExtractPstMode5WithPdf);
+												new Thread(ExportPstToPdf);
 										}
 										else if (operationMode == 6)
 										{
@@ -226,7 +226,7 @@ namespace PSTConverterWizard
 										else if (operationMode == 9)
 										{
 											workerThread =
-												new Thread(ExtractPstMode6);
+												new Thread(ExportPstToTiff);
 										}
 										else if (operationMode == 10)
 										{
@@ -241,17 +241,17 @@ namespace PSTConverterWizard
 										else if (operationMode == 12)
 										{
 											workerThread =
-												new Thread(ExtractPstMode17);
+												new Thread(ExportPstToICalendar);
 										}
 										else if (operationMode == 13)
 										{
 											workerThread =
-												new Thread(ExtractPstMode18);
+												new Thread(ExportPstToVCard);
 										}
 										else if (operationMode == 14)
 										{
 											workerThread =
-												new Thread(ExtractPstMode19);
+												new Thread(ExportPstToCsv);
 										}
 										else if (operationMode == 17)
 										{
@@ -314,7 +314,7 @@ namespace PSTConverterWizard
 										else if (operationMode == 20)
 										{
 											workerThread =
-												new Thread(ExtractPstMode16);
+												new Thread(ExportPstToEmlWithSize);
 										}
 
 										// Relabelling actionButton here is what sends later clicks
@@ -335,7 +335,7 @@ namespace PSTConverterWizard
 										// This set holds only modes 4 and 16.
 										if (operationMode == 4)
 											workerThread =
-												new Thread(ConvertMboxFiles);
+												new Thread(ConvertPstToNewPst);
 										else if (operationMode == 16)
 											workerThread =
 												new Thread(ConvertPstToNotes);

@@ -75,7 +75,7 @@ namespace Aspose.Email.Storage.Pst
 
         public FolderInfo AddSubFolder(string name) { return AddSubFolder(name, "IPF.Note"); }
 
-        /// <summary>Adds a subfolder; a name already there throws (ConvertMboxFiles then tries another).</summary>
+        /// <summary>Adds a subfolder; a name already there throws (ConvertPstToNewPst then tries another).</summary>
         public FolderInfo AddSubFolder(string name, string containerClass)
         {
             if (GetSubFolder(name) != null) throw new InvalidOperationException("Folder already exists: " + name);
