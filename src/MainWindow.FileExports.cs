@@ -84,7 +84,7 @@ namespace PSTConverterWizard
 					else
 					{
 						str = outputPathBox.Text + LocalizedStrings.StringTable.GetString(2133) + sInputFile;
-						System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(str);
+						System.IO.Directory.CreateDirectory(str);
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
@@ -133,13 +133,13 @@ namespace PSTConverterWizard
 					String pathName = outputPathBox.Text;
 				    resetStatus(); 
 					
-					System.Windows.Forms.DialogResult result = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+					MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					// The second notice appears only when showCompletionNotice is set. Neither
 					// DialogResult changes what follows.
 					if (showCompletionNotice)
 					{
 						sCommand = LocalizedStrings.StringTable.GetString(13264);
-						System.Windows.Forms.DialogResult result2 = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+						MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					}
 					
 					// Launches string-table entry 13512 as the program, with the destination as
@@ -181,7 +181,7 @@ namespace PSTConverterWizard
 			{
 				// Any other exception, such as one from opening a source file, ends the run with
 				// just its message. No summary, folder launch or resetStatus follows from here.
-				System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(ex.Message);
+				System.Windows.Forms.MessageBox.Show(ex.Message);
 			}
 		}
 		/// <summary>
@@ -221,7 +221,7 @@ namespace PSTConverterWizard
 					else
 					{
 						str = outputPathBox.Text + LocalizedStrings.StringTable.GetString(2133) + sInputFile;
-						System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(str);
+						System.IO.Directory.CreateDirectory(str);
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
@@ -264,16 +264,16 @@ namespace PSTConverterWizard
 				    // destination captured just above.
 				    resetStatus(); 
 					
-					System.Windows.Forms.DialogResult result = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+					MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					if (showCompletionNotice)
 					{
 						sCommand = LocalizedStrings.StringTable.GetString(13264);
-						System.Windows.Forms.DialogResult result2 = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+						MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					}
 				
 					if (Directory.Exists(pathName))
 					{
-						Process p1 = Process.Start(LocalizedStrings.StringTable.GetString(13512), pathName);
+						Process.Start(LocalizedStrings.StringTable.GetString(13512), pathName);
 					}
 				}
 				else
@@ -302,7 +302,7 @@ namespace PSTConverterWizard
 			}
 			catch (Exception ex)
 			{
-				System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(ex.Message);
+				System.Windows.Forms.MessageBox.Show(ex.Message);
 			}
 		}
 		/// <summary>
@@ -341,7 +341,7 @@ namespace PSTConverterWizard
 					else
 					{
 						str = outputPathBox.Text + LocalizedStrings.StringTable.GetString(2133) + sInputFile;
-						System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(str);
+						System.IO.Directory.CreateDirectory(str);
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
@@ -385,12 +385,12 @@ namespace PSTConverterWizard
 					if (showCompletionNotice)
 					{
 						sCommand = LocalizedStrings.StringTable.GetString(13264);
-						System.Windows.Forms.DialogResult result2 = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+						MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					}
 					
 					if (Directory.Exists(pathName))
 					{
-						Process p1 = Process.Start(LocalizedStrings.StringTable.GetString(13512), pathName);
+						Process.Start(LocalizedStrings.StringTable.GetString(13512), pathName);
 					}
 				}
 				else
@@ -420,7 +420,7 @@ namespace PSTConverterWizard
 			}
 			catch (Exception ex)
 			{
-				System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(ex.Message);
+				System.Windows.Forms.MessageBox.Show(ex.Message);
 			}
 		}
 		/// <summary>
@@ -459,7 +459,7 @@ namespace PSTConverterWizard
 						// Per-file folder: destination text, entry 2133 and the file name, created
 						// before the storage is opened.
 						str = outputPathBox.Text + LocalizedStrings.StringTable.GetString(2133) + sInputFile;
-						System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(str);
+						System.IO.Directory.CreateDirectory(str);
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
@@ -498,11 +498,11 @@ namespace PSTConverterWizard
 					String pathName = outputPathBox.Text;
 				    resetStatus(); 
 					
-					System.Windows.Forms.DialogResult result = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+					MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					if (showCompletionNotice)
 					{
 						sCommand = LocalizedStrings.StringTable.GetString(13264);
-						System.Windows.Forms.DialogResult result2 = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+						MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					}
 					
 					// The folder launch is skipped silently if the destination no longer exists.
@@ -572,7 +572,7 @@ namespace PSTConverterWizard
 					else
 					{
 						str = outputPathBox.Text + LocalizedStrings.StringTable.GetString(2133) + sInputFile;
-						System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(str);
+						System.IO.Directory.CreateDirectory(str);
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
@@ -612,16 +612,16 @@ namespace PSTConverterWizard
 					String pathName = outputPathBox.Text;
 				    resetStatus(); 
 					
-					System.Windows.Forms.DialogResult result = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+					MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					if (showCompletionNotice)
 					{
 						sCommand = LocalizedStrings.StringTable.GetString(13264);
-						System.Windows.Forms.DialogResult result2 = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+						MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					}
 				
 					if (Directory.Exists(pathName))
 					{
-						Process p1 = Process.Start(LocalizedStrings.StringTable.GetString(13512), pathName);
+						Process.Start(LocalizedStrings.StringTable.GetString(13512), pathName);
 					}
 				}
 				else
@@ -648,7 +648,7 @@ namespace PSTConverterWizard
 			}
 			catch (Exception ex)
 			{
-				System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(ex.Message);
+				System.Windows.Forms.MessageBox.Show(ex.Message);
 			}
 		}
 		/// <summary>
@@ -685,7 +685,7 @@ namespace PSTConverterWizard
 					else
 					{
 						str = outputPathBox.Text + LocalizedStrings.StringTable.GetString(2133) + sInputFile;
-						System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(str);
+						System.IO.Directory.CreateDirectory(str);
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
@@ -723,7 +723,7 @@ namespace PSTConverterWizard
 					String pathName = outputPathBox.Text;
 				    resetStatus(); 
 					
-					System.Windows.Forms.DialogResult result = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+					MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					if (showCompletionNotice)
 					{
 						sCommand = LocalizedStrings.StringTable.GetString(13264);
@@ -734,7 +734,7 @@ namespace PSTConverterWizard
 				
 					if (Directory.Exists(pathName))
 					{
-						Process p1 = Process.Start(LocalizedStrings.StringTable.GetString(13512), pathName);
+						Process.Start(LocalizedStrings.StringTable.GetString(13512), pathName);
 					}
 				}
 				else
@@ -761,7 +761,7 @@ namespace PSTConverterWizard
 			}
 			catch (Exception ex)
 			{
-				System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(ex.Message);
+				System.Windows.Forms.MessageBox.Show(ex.Message);
 			}
 		}
 		
@@ -811,7 +811,7 @@ namespace PSTConverterWizard
 					else
 					{
 						str = outputPathBox.Text + LocalizedStrings.StringTable.GetString(2133) + sInputFile;
-						System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(str);
+						System.IO.Directory.CreateDirectory(str);
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
@@ -851,16 +851,16 @@ namespace PSTConverterWizard
 					// As in the other modes, the status is reset before the user sees the result.
 					resetStatus(); 
 					
-					System.Windows.Forms.DialogResult result = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+					MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					if (showCompletionNotice)
 					{
 						sCommand = LocalizedStrings.StringTable.GetString(13264);
-						System.Windows.Forms.DialogResult result2 = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+						MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					}
 					
 					if (Directory.Exists(pathName))
 					{
-						Process p1 = Process.Start(LocalizedStrings.StringTable.GetString(13512), pathName);
+						Process.Start(LocalizedStrings.StringTable.GetString(13512), pathName);
 					}
 				}
 				else
@@ -888,7 +888,7 @@ namespace PSTConverterWizard
 			}
 			catch (Exception ex)
 			{
-				System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(ex.Message);
+				System.Windows.Forms.MessageBox.Show(ex.Message);
 			}
 		}
 		
@@ -926,7 +926,7 @@ namespace PSTConverterWizard
 					else
 					{
 						str = outputPathBox.Text + LocalizedStrings.StringTable.GetString(2133) + sInputFile;
-						System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(str);
+						System.IO.Directory.CreateDirectory(str);
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
@@ -965,7 +965,7 @@ namespace PSTConverterWizard
 					String pathName = outputPathBox.Text;
 				    resetStatus(); 
 					
-					System.Windows.Forms.DialogResult result = MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
+					MainWindow.TopMostMessageBox.Show(sCommand, appCaption);
 					if (showCompletionNotice)
 					{
 						sCommand = LocalizedStrings.StringTable.GetString(13264);
@@ -1001,7 +1001,7 @@ namespace PSTConverterWizard
 			}
 			catch (Exception ex)
 			{
-				System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(ex.Message);
+				System.Windows.Forms.MessageBox.Show(ex.Message);
 			}
 		}
 	}

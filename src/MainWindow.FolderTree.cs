@@ -138,8 +138,8 @@ namespace PSTConverterWizard
                 cmdkill.WaitForExit();
                 cmdkill.Dispose();
 
-                bool buttonflag = ShowSourcePage();
-                bool com = ResetFormState();
+                ShowSourcePage();
+                ResetFormState();
             }
         }
 
@@ -149,7 +149,7 @@ namespace PSTConverterWizard
         /// </summary>
         private void OpenWebsite(object sender, EventArgs e)
         {
-            Process pro = Process.Start(new ProcessStartInfo(LocalizedStrings.StringTable.GetString(2719)));
+            Process.Start(new ProcessStartInfo(LocalizedStrings.StringTable.GetString(2719)));
         }
 
         #endregion Private Methods
@@ -398,7 +398,7 @@ namespace PSTConverterWizard
                 else
                 {
                     System.IO.Directory.Delete(appTemTest, true);
-                    DirectoryInfo di = System.IO.Directory.CreateDirectory(appTemTest);
+                    System.IO.Directory.CreateDirectory(appTemTest);
                 }
             }
             catch { }

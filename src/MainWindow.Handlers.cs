@@ -442,7 +442,7 @@ namespace PSTConverterWizard
 
                     var ss = LocalizedStrings.StringTable.GetString(2160);
                     var buttons = MessageBoxButtons.OK;
-                    DialogResult result = MessageBox.Show(ss, appCaption, buttons, MessageBoxIcon.Warning);
+                    MessageBox.Show(ss, appCaption, buttons, MessageBoxIcon.Warning);
                     return;
                 }
 
@@ -474,7 +474,7 @@ namespace PSTConverterWizard
                 {
                     var ss = LocalizedStrings.StringTable.GetString(8839);
                     var buttons = MessageBoxButtons.OK;
-                    DialogResult result = MessageBox.Show(ss, appCaption, buttons, MessageBoxIcon.Warning);
+                    MessageBox.Show(ss, appCaption, buttons, MessageBoxIcon.Warning);
                 }
 
 

@@ -255,7 +255,7 @@ namespace PSTConverterWizard
 
                     FileString = String.Concat(Items);
 
-                    DialogResult DResult = TopMostMessageBox.Show(FileString, appCaption, MessageBoxButtons.OK);
+                    TopMostMessageBox.Show(FileString, appCaption, MessageBoxButtons.OK);
                     resetStatus();
                     return;
                 }
@@ -333,7 +333,7 @@ namespace PSTConverterWizard
                             Items[0] = StringTable.GetString(12964);
 
                             String FullString = String.Concat(Items);
-                            DialogResult DResult = TopMostMessageBox.Show(FullString, appCaption, MessageBoxButtons.OK);
+                            TopMostMessageBox.Show(FullString, appCaption, MessageBoxButtons.OK);
                             break;
                         }
                     }

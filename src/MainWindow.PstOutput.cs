@@ -283,7 +283,7 @@ namespace PSTConverterWizard
             {
                 // Any failure outside the per-file loop, such as creating the single output store,
                 // is shown to the user, and then resetStatus re-enables the form.
-                DialogResult msgBox = System.Windows.Forms.MessageBox.Show(exp.Message);
+                System.Windows.Forms.MessageBox.Show(exp.Message);
                 
                 resetStatus();
             }

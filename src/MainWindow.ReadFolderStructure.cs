@@ -305,7 +305,7 @@ namespace PSTConverterWizard
 
                                 if (!Directory.Exists(strFolderPath_For_Office365))
                                 {
-                                    var result = Directory.CreateDirectory(strFolderPath_For_Office365);
+                                    Directory.CreateDirectory(strFolderPath_For_Office365);
                                 }
 
                             }
@@ -319,7 +319,7 @@ namespace PSTConverterWizard
                         {
                             if (!(iSavingType == 10 || iSavingType == 12))
                             {
-                                DirectoryInfo folder1 = Directory.CreateDirectory(folderPath);
+                                Directory.CreateDirectory(folderPath);
                             }
                             else if (iSavingType == 12)
                             {
@@ -359,7 +359,7 @@ namespace PSTConverterWizard
 
                                 if (!Directory.Exists(folderPath))
                                 {
-                                    DirectoryInfo folder1 = Directory.CreateDirectory(folderPath);
+                                    Directory.CreateDirectory(folderPath);
                                 }
 
                                 if (!File.Exists(file_Path_Mime))
@@ -605,7 +605,7 @@ namespace PSTConverterWizard
 
                                                         if (!Directory.Exists(sPDFSaveFilePath))
                                                         {
-                                                            DirectoryInfo folder1 = Directory.CreateDirectory(sPDFSaveFilePath);
+                                                            Directory.CreateDirectory(sPDFSaveFilePath);
                                                         }
 
                                                         try
@@ -1074,7 +1074,7 @@ namespace PSTConverterWizard
                                                 String sPDFSaveFilePath = folderPath + Program.RM.GetString("TreeLP	40");
                                                 if (!Directory.Exists(sPDFSaveFilePath))
                                                 {
-                                                    DirectoryInfo folder1 = Directory.CreateDirectory(sPDFSaveFilePath);
+                                                    Directory.CreateDirectory(sPDFSaveFilePath);
                                                 }
 
                                                 String filename_on_local = sPDFSaveFilePath + '\\' + name;
@@ -1238,7 +1238,7 @@ namespace PSTConverterWizard
                                                 String sPDFSaveFilePath = folderPath + Program.RM.GetString("TreeLP	40");
                                                 if (!Directory.Exists(sPDFSaveFilePath))
                                                 {
-                                                    DirectoryInfo folder1 = Directory.CreateDirectory(sPDFSaveFilePath);
+                                                    Directory.CreateDirectory(sPDFSaveFilePath);
                                                 }
 
                                                 String filename_on_local = sPDFSaveFilePath + '\\' + name;
@@ -1474,7 +1474,7 @@ namespace PSTConverterWizard
                                                     {
                                                         String strMSG = String.Empty;
                                                         strMSG = Program.RM.GetString("TreeLP	45");
-                                                        var result_1 = TopMostMessageBox.Show(strMSG, appCaption, MessageBoxButtons.OK);
+                                                        TopMostMessageBox.Show(strMSG, appCaption, MessageBoxButtons.OK);
                                                     }
 
                                                     try

@@ -93,11 +93,10 @@ namespace PSTConverterWizard
         /// <summary>
         /// Back to the first page, the choice of the source stores.
         /// </summary>
-        private bool ShowSourcePage()
+        private void ShowSourcePage()
         {
             wizardStep = 2;
             SelectTab(wizardStep);
-            return true;
         }
 
         /// <summary>

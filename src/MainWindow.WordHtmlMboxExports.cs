@@ -182,7 +182,7 @@ namespace PSTConverterWizard
                     // The button is re-enabled before the modal message boxes, which block this
                     // method until the user dismisses them.
                     this.resetStatus();
-                    DialogResult completionResult = MainWindow.TopMostMessageBox.Show(
+                    MainWindow.TopMostMessageBox.Show(
                         message, appCaption);
                     // When showCompletionNotice is set, a second message from entry 13264 follows
                     // the first.
@@ -191,7 +191,7 @@ namespace PSTConverterWizard
                     if (condition)
                     {
                         message = LocalizedStrings.StringTable.GetString(13264);
-                        DialogResult closeResult = MainWindow.TopMostMessageBox.Show
+                        MainWindow.TopMostMessageBox.Show
                             (message, appCaption);
                     }
 
@@ -241,7 +241,7 @@ namespace PSTConverterWizard
             {
                 // Exceptions from the file loop end the whole run here, for example a file
                 // PersonalStorage cannot open. Files after the failing one are not processed.
-                DialogResult errorResult = MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -276,7 +276,7 @@ namespace PSTConverterWizard
                     {
                         string installMessage = LocalizedStrings.StringTable.GetString(19774);
                         this.resetStatus();
-                        DialogResult installResult = MainWindow.TopMostMessageBox.Show(
+                        MainWindow.TopMostMessageBox.Show(
                             installMessage, appCaption);
 
                         return;
@@ -467,7 +467,7 @@ namespace PSTConverterWizard
                     {
                         string installMessage = LocalizedStrings.StringTable.GetString(19774);
                         this.resetStatus();
-                        DialogResult installResult = MainWindow.TopMostMessageBox.Show(
+                        MainWindow.TopMostMessageBox.Show(
                             installMessage, appCaption);
 
                         return;
@@ -573,14 +573,14 @@ namespace PSTConverterWizard
                         outputPathBox.Text.Trim();
                     string outputPath = outputPathBox.Text;
                     this.resetStatus();
-                    DialogResult completionResult = MainWindow.TopMostMessageBox.Show(message,
+                    MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
                     condition = showCompletionNotice;
 
                     if (condition)
                     {
                         message = LocalizedStrings.StringTable.GetString(13264);
-                        DialogResult closeResult = MainWindow.TopMostMessageBox.Show(message,
+                        MainWindow.TopMostMessageBox.Show(message,
                             appCaption);
                     }
 
@@ -754,7 +754,7 @@ namespace PSTConverterWizard
             }
             catch (Exception ex)
             {
-                DialogResult errorResult = MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -850,14 +850,14 @@ namespace PSTConverterWizard
                         outputPathBox.Text.Trim();
                     string outputPath = outputPathBox.Text;
                     this.resetStatus();
-                    DialogResult completionResult = MainWindow.TopMostMessageBox.Show(message,
+                    MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
                     condition = showCompletionNotice;
 
                     if (condition)
                     {
                         message = LocalizedStrings.StringTable.GetString(13264);
-                        DialogResult closeResult = MainWindow.TopMostMessageBox.Show(message,
+                        MainWindow.TopMostMessageBox.Show(message,
                             appCaption);
                     }
 
@@ -897,7 +897,7 @@ namespace PSTConverterWizard
             }
             catch (Exception ex)
             {
-                DialogResult errorResult = MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -1022,7 +1022,7 @@ namespace PSTConverterWizard
                         // target named in entry 20265. The loop then continues with the next file.
                         DialogResult componentResult =
                             MessageBox.Show(LocalizedStrings.StringTable.GetString(19953));
-                        Process downloadPage = Process.Start(
+                        Process.Start(
                             new ProcessStartInfo(LocalizedStrings.StringTable.GetString(20265)));
                     }
 
@@ -1051,7 +1051,7 @@ namespace PSTConverterWizard
                         outputPathBox.Text.Trim();
                     string outputPath = outputPathBox.Text;
                     this.resetStatus();
-                    DialogResult completionResult = MainWindow.TopMostMessageBox.Show(message,
+                    MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
                     condition = showCompletionNotice;
 
@@ -1097,7 +1097,7 @@ namespace PSTConverterWizard
             }
             catch (Exception ex)
             {
-                DialogResult errorResult = MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -1210,14 +1210,14 @@ namespace PSTConverterWizard
                     message += LocalizedStrings.StringTable.GetString(20334) + trimmedOutputPath;
                     string outputPath = outputPathBox.Text;
                     this.resetStatus();
-                    DialogResult completionResult = MainWindow.TopMostMessageBox.Show(message,
+                    MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
                     condition = showCompletionNotice;
 
                     if (condition)
                     {
                         message = LocalizedStrings.StringTable.GetString(13264);
-                        DialogResult closeResult = MainWindow.TopMostMessageBox.Show(message,
+                        MainWindow.TopMostMessageBox.Show(message,
                             appCaption);
                     }
 
@@ -1258,7 +1258,7 @@ namespace PSTConverterWizard
             {
                 // Only failures outside the per-file try reach here, because each file's own
                 // errors are already swallowed inside the loop.
-                DialogResult errorResult = MessageBox.Show(ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
 

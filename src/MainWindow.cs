@@ -41,7 +41,7 @@ namespace PSTConverterWizard
 					LocalizedStrings.StringTable.GetString(
 						1710);
 				msgbox = MessageBoxButtons.OK;
-				var resul8 = MessageBox.Show(messageBox,
+				MessageBox.Show(messageBox,
 				                                appCaption,
 				                                msgbox, MessageBoxIcon.Exclamation);
 			}
@@ -154,7 +154,7 @@ namespace PSTConverterWizard
 									LocalizedStrings.StringTable.GetString(
 										2025);
 								msgbox = MessageBoxButtons.OK;
-								DialogResult selecsources = MessageBox.Show(messageBox,
+								MessageBox.Show(messageBox,
 								                                            appCaption, msgbox,
 								                                            MessageBoxIcon.Exclamation);
 								return;
@@ -188,7 +188,7 @@ namespace PSTConverterWizard
 										if (!Directory.Exists(outputPathBox.Text) &&
 										    operationMode != 18)
 										{
-											DirectoryInfo sorcedir = Directory.CreateDirectory(outputPathBox.Text);
+											Directory.CreateDirectory(outputPathBox.Text);
 										}
 
 										if (operationMode == 1 ||
@@ -265,7 +265,7 @@ namespace PSTConverterWizard
 											timestampedPath = timestampedPath + LocalizedStrings.StringTable.GetString(2133) +
 											                     strfilterdate + LocalizedStrings.StringTable.GetString(2136);
 											outputPathBox.Text = outputPathBox.Text + LocalizedStrings.StringTable.GetString(2145);
-											DirectoryInfo sorcedir = Directory.CreateDirectory(outputPathBox.Text);
+											Directory.CreateDirectory(outputPathBox.Text);
 
 											workerThread =
 												new Thread(ExportPstToTarGz);
@@ -282,7 +282,7 @@ namespace PSTConverterWizard
 													LocalizedStrings.StringTable.GetString(2160);
 
 												msgbox = MessageBoxButtons.OK;
-												var resul6 = MessageBox.Show(messageBox,
+												MessageBox.Show(messageBox,
 																				appCaption,
 																				msgbox, MessageBoxIcon.Exclamation);
 												sourceCombo.Enabled = true;
@@ -304,7 +304,7 @@ namespace PSTConverterWizard
 												outputFolder = outputRoot +
 												                 LocalizedStrings.StringTable.GetString(2133) + LocalizedStrings.StringTable.GetString(2348) +
 												                 strfilterdate + LocalizedStrings.StringTable.GetString(2367);
-												DirectoryInfo sorcedir = Directory.CreateDirectory(outputFolder);
+												Directory.CreateDirectory(outputFolder);
 												outputPathBox.Text = outputFolder;
 
 												workerThread =
@@ -356,7 +356,7 @@ namespace PSTConverterWizard
 									string messageBox = LocalizedStrings.StringTable.GetString(
 										2389);
 									msgbox = MessageBoxButtons.OK;
-									DialogResult commandfirst = MessageBox.Show(messageBox,
+									MessageBox.Show(messageBox,
 									                                            appCaption, msgbox,
 									                                            MessageBoxIcon.Exclamation);
 									return;
@@ -366,7 +366,7 @@ namespace PSTConverterWizard
 					}
 					catch (Exception movefail)
 					{
-						DialogResult unexceptedfail = MessageBox.Show(movefail.ToString());
+						MessageBox.Show(movefail.ToString());
 					}
 					return;
 				}
@@ -521,9 +521,8 @@ namespace PSTConverterWizard
 
 		private void HandleFormStart(object sender, EventArgs e)
 		{
-			// ValidateEnvironment runs before InitializeState, and its result is held in
-			// checkResult.
-			bool checkResult = ValidateEnvironment();
+			// ValidateEnvironment runs before InitializeState.
+			ValidateEnvironment();
 			InitializeState();
 		}
 
