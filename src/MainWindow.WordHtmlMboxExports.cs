@@ -73,9 +73,8 @@ namespace PSTConverterWizard
                 {
                     // This loop checks isCancelled only between files, so a file already being
                     // read is not interrupted by this check.
-                    bool flag = isCancelled;
 
-                    if (flag)
+                    if (isCancelled)
                     {
                         break;
                     }
@@ -85,9 +84,8 @@ namespace PSTConverterWizard
                     // C:\Mail\box.pst gives index 7 and fileName box.pst; a path with no backslash
                     // leaves fileName empty.
                     int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                    flag = separatorIndex == -1;
 
-                    if (!flag)
+                    if (separatorIndex != -1)
                     {
                         fileName = srcMboxFiles[i].ToString()
                             .Substring(separatorIndex + 1);
@@ -97,9 +95,8 @@ namespace PSTConverterWizard
                     // When createSubfolderCheckBox is checked, output goes straight into the
                     // chosen folder. When it is unchecked, a folder named after the source file is
                     // created under it.
-                    flag = createSubfolderCheckBox.Checked;
 
-                    if (flag)
+                    if (createSubfolderCheckBox.Checked)
                     {
                         targetPath = outputPathBox.Text;
                     }
@@ -133,9 +130,8 @@ namespace PSTConverterWizard
                     }
                     // If conversionActive is still set after a file, the loop breaks and control
                     // goes to the restart branch below instead of the report.
-                    flag = conversionActive;
 
-                    if (flag)
+                    if (conversionActive)
                     {
                         break;
                     }
@@ -153,18 +149,16 @@ namespace PSTConverterWizard
                 {
                 }
 
-                // When stopped is false the user gets the report; when it is true the output is
-                // cleaned up and the export is rerun.
-                bool stopped = conversionActive;
+                // When conversionActive is false the user gets the report; when it is true the
+                // output is cleaned up and the export is rerun.
 
-                if (!stopped)
+                if (!conversionActive)
                 {
                     string message;
-                    bool condition = isCancelled;
 
                     // The first part of the message is entry 13089 after a cancel and entry 13128
                     // otherwise.
-                    if (condition)
+                    if (isCancelled)
                     {
                         message = LocalizedStrings.StringTable.GetString(13089);
                     }
@@ -186,9 +180,8 @@ namespace PSTConverterWizard
                         message, appCaption);
                     // When showCompletionNotice is set, a second message from entry 13264 follows
                     // the first.
-                    condition = showCompletionNotice;
 
-                    if (condition)
+                    if (showCompletionNotice)
                     {
                         message = LocalizedStrings.StringTable.GetString(13264);
                         MainWindow.TopMostMessageBox.Show
@@ -197,9 +190,8 @@ namespace PSTConverterWizard
 
                     // The folder is opened only if it exists, by starting the program named in
                     // entry 13512 with the path as its argument.
-                    condition = !Directory.Exists(outputPath);
 
-                    if (!condition)
+                    if (Directory.Exists(outputPath))
                     {
                         Process explorer =
                             Process.Start(LocalizedStrings.StringTable.GetString(13512), outputPath);
@@ -292,18 +284,16 @@ namespace PSTConverterWizard
                 // both as the path to open and as the source path passed on.
                 while (i < srcMboxFiles.Count)
                 {
-                    bool flag = isCancelled;
 
-                    if (flag)
+                    if (isCancelled)
                     {
                         break;
                     }
 
                     string fileName = string.Empty;
                     int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                    flag = separatorIndex == -1;
 
-                    if (!flag)
+                    if (separatorIndex != -1)
                     {
                         fileName = srcMboxFiles[i].ToString()
                             .Substring(separatorIndex + 1);
@@ -312,9 +302,8 @@ namespace PSTConverterWizard
                     string targetPath;
                     // A checked box sends every file's output into the same folder; an unchecked
                     // box gives each file its own folder named from fileName.
-                    flag = createSubfolderCheckBox.Checked;
 
-                    if (flag)
+                    if (createSubfolderCheckBox.Checked)
                     {
                         targetPath = outputPathBox.Text;
                     }
@@ -342,9 +331,8 @@ namespace PSTConverterWizard
                     }
                     // The flag is tested only after the file has been fully processed and its
                     // storage disposed.
-                    flag = conversionActive;
 
-                    if (flag)
+                    if (conversionActive)
                     {
                         break;
                     }
@@ -362,14 +350,12 @@ namespace PSTConverterWizard
                 {
                 }
 
-                bool stopped = conversionActive;
 
-                if (!stopped)
+                if (!conversionActive)
                 {
                     string message;
-                    bool condition = isCancelled;
 
-                    if (condition)
+                    if (isCancelled)
                     {
                         message = LocalizedStrings.StringTable.GetString(13089);
                     }
@@ -387,10 +373,9 @@ namespace PSTConverterWizard
                     this.resetStatus();
                     MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
-                    condition = showCompletionNotice;
 
                     // The second notice is optional and only shown after the first dialog closes.
-                    if (condition)
+                    if (showCompletionNotice)
                     {
                         message = LocalizedStrings.StringTable.GetString(13264);
                         MainWindow.TopMostMessageBox.Show(message,
@@ -398,9 +383,8 @@ namespace PSTConverterWizard
                     }
 
                     // If the output folder no longer exists, the launch step is skipped silently.
-                    condition = !Directory.Exists(outputPath);
 
-                    if (!condition)
+                    if (Directory.Exists(outputPath))
                     {
                         Process explorer =
                             Process.Start(LocalizedStrings.StringTable.GetString(13512), outputPath);
@@ -481,9 +465,8 @@ namespace PSTConverterWizard
 
                 while (i < srcMboxFiles.Count)
                 {
-                    bool flag = isCancelled;
 
-                    if (flag)
+                    if (isCancelled)
                     {
                         break;
                     }
@@ -492,9 +475,8 @@ namespace PSTConverterWizard
                     // Splitting on the last backslash keeps only the final path segment, for
                     // example D:\A\B\x.pst gives x.pst.
                     int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                    flag = separatorIndex == -1;
 
-                    if (!flag)
+                    if (separatorIndex != -1)
                     {
                         fileName = srcMboxFiles[i].ToString()
                             .Substring(separatorIndex + 1);
@@ -532,9 +514,8 @@ namespace PSTConverterWizard
                     {
                         storage.Dispose();
                     }
-                    flag = conversionActive;
 
-                    if (flag)
+                    if (conversionActive)
                     {
                         break;
                     }
@@ -552,14 +533,12 @@ namespace PSTConverterWizard
 
                 // The report branch runs only when conversionActive was cleared by the time the
                 // loop ended.
-                bool stopped = conversionActive;
 
-                if (!stopped)
+                if (!conversionActive)
                 {
                     string message;
-                    bool condition = isCancelled;
 
-                    if (condition)
+                    if (isCancelled)
                     {
                         message = LocalizedStrings.StringTable.GetString(13089);
                     }
@@ -575,18 +554,16 @@ namespace PSTConverterWizard
                     this.resetStatus();
                     MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
-                    condition = showCompletionNotice;
 
-                    if (condition)
+                    if (showCompletionNotice)
                     {
                         message = LocalizedStrings.StringTable.GetString(13264);
                         MainWindow.TopMostMessageBox.Show(message,
                             appCaption);
                     }
 
-                    condition = !Directory.Exists(outputPath);
 
-                    if (!condition)
+                    if (Directory.Exists(outputPath))
                     {
                         // The started process is not kept or waited on; the method returns while
                         // it runs.
@@ -632,18 +609,16 @@ namespace PSTConverterWizard
 
                 while (i < srcMboxFiles.Count)
                 {
-                    bool flag = isCancelled;
 
-                    if (flag)
+                    if (isCancelled)
                     {
                         break;
                     }
 
                     string fileName = string.Empty;
                     int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                    flag = separatorIndex == -1;
 
-                    if (!flag)
+                    if (separatorIndex != -1)
                     {
                         // currentFileName is updated only when the path contains a backslash. For
                         // a bare name it keeps the value from the previous file or run.
@@ -673,9 +648,8 @@ namespace PSTConverterWizard
                     {
                         storage.Dispose();
                     }
-                    flag = conversionActive;
 
-                    if (flag)
+                    if (conversionActive)
                     {
                         break;
                     }
@@ -685,14 +659,12 @@ namespace PSTConverterWizard
 
                 // The cleanup-or-report choice is the same as in the Word exports, just without
                 // the CloseWord step.
-                bool stopped = conversionActive;
 
-                if (!stopped)
+                if (!conversionActive)
                 {
                     string message;
-                    bool condition = isCancelled;
 
-                    if (condition)
+                    if (isCancelled)
                     {
                         message = LocalizedStrings.StringTable.GetString(13089);
                     }
@@ -708,18 +680,16 @@ namespace PSTConverterWizard
                     this.resetStatus();
                     MainWindow.TopMostMessageBox.Show(
                         message, appCaption);
-                    condition = showCompletionNotice;
 
-                    if (condition)
+                    if (showCompletionNotice)
                     {
                         message = LocalizedStrings.StringTable.GetString(13264);
                         MainWindow.TopMostMessageBox.Show
                             (message, appCaption);
                     }
 
-                    condition = !Directory.Exists(outputPath);
 
-                    if (!condition)
+                    if (Directory.Exists(outputPath))
                     {
                         Process explorer =
                             Process.Start(LocalizedStrings.StringTable.GetString(13512), outputPath);
@@ -770,27 +740,24 @@ namespace PSTConverterWizard
 
                 while (i < srcMboxFiles.Count)
                 {
-                    bool flag = isCancelled;
 
-                    if (flag)
+                    if (isCancelled)
                     {
                         break;
                     }
 
                     string fileName = string.Empty;
                     int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                    flag = separatorIndex == -1;
 
-                    if (!flag)
+                    if (separatorIndex != -1)
                     {
                         fileName = srcMboxFiles[i].ToString()
                             .Substring(separatorIndex + 1);
                     }
 
                     string targetPath;
-                    flag = createSubfolderCheckBox.Checked;
 
-                    if (flag)
+                    if (createSubfolderCheckBox.Checked)
                     {
                         targetPath = outputPathBox.Text;
                     }
@@ -819,9 +786,8 @@ namespace PSTConverterWizard
                     {
                         storage.Dispose();
                     }
-                    flag = conversionActive;
 
-                    if (flag)
+                    if (conversionActive)
                     {
                         break;
                     }
@@ -829,14 +795,12 @@ namespace PSTConverterWizard
                     ++i;
                 }
 
-                bool stopped = conversionActive;
 
-                if (!stopped)
+                if (!conversionActive)
                 {
                     string message;
-                    bool condition = isCancelled;
 
-                    if (condition)
+                    if (isCancelled)
                     {
                         message = LocalizedStrings.StringTable.GetString(13089);
                     }
@@ -852,18 +816,16 @@ namespace PSTConverterWizard
                     this.resetStatus();
                     MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
-                    condition = showCompletionNotice;
 
-                    if (condition)
+                    if (showCompletionNotice)
                     {
                         message = LocalizedStrings.StringTable.GetString(13264);
                         MainWindow.TopMostMessageBox.Show(message,
                             appCaption);
                     }
 
-                    condition = !Directory.Exists(outputPath);
 
-                    if (!condition)
+                    if (Directory.Exists(outputPath))
                     {
                         // The launch happens after both dialogs, so the folder opens only once the
                         // user has dismissed them.
@@ -915,18 +877,16 @@ namespace PSTConverterWizard
 
                 while (i < srcMboxFiles.Count)
                 {
-                    bool flag = isCancelled;
 
-                    if (flag)
+                    if (isCancelled)
                     {
                         break;
                     }
 
                     string fileName = string.Empty;
                     int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                    flag = separatorIndex == -1;
 
-                    if (!flag)
+                    if (separatorIndex != -1)
                     {
                         fileName = srcMboxFiles[i].ToString()
                             .Substring(separatorIndex + 1);
@@ -952,9 +912,8 @@ namespace PSTConverterWizard
                     }
                     // A stop ends the loop before this file is archived, so its folder is left in
                     // place for the restart branch.
-                    flag = conversionActive;
 
-                    if (flag)
+                    if (conversionActive)
                     {
                         break;
                     }
@@ -969,9 +928,8 @@ namespace PSTConverterWizard
                         // the per-file folder is kept; no message is shown for these failures.
                         bool success =
                             tarArchive.UnlockComponent(LocalizedStrings.StringTable.GetString(19893));
-                        flag = !success;
 
-                        if (!flag)
+                        if (success)
                         {
                             // The archive write format comes from entry 19946 and is set before
                             // the folder is added.
@@ -979,17 +937,15 @@ namespace PSTConverterWizard
                             success =
                                 tarArchive.AddDirRoot(
                                     targetPath);
-                            flag = !success;
 
-                            if (!flag)
+                            if (success)
                             {
                                 // The extension is cut at the last dot, for example box.pst
                                 // becomes box. A name with no dot is kept as it is.
                                 int extensionIndex =
                                     fileName.LastIndexOf('.');
-                                flag = extensionIndex == -1;
 
-                                if (!flag)
+                                if (extensionIndex != -1)
                                 {
                                     fileName =
                                         fileName.Remove(extensionIndex,
@@ -1003,9 +959,8 @@ namespace PSTConverterWizard
                                                      LocalizedStrings.StringTable.GetString(2136);
                                 success =
                                     tarArchive.WriteTarGz(archivePath);
-                                flag = !success;
 
-                                if (!flag)
+                                if (success)
                                 {
                                     this.ShowStoreProgress(-2);
                                     // The per-file folder is deleted only after WriteTarGz reports
@@ -1030,14 +985,12 @@ namespace PSTConverterWizard
                     ++i;
                 }
 
-                bool stopped = conversionActive;
 
-                if (!stopped)
+                if (!conversionActive)
                 {
                     string message;
-                    bool condition = isCancelled;
 
-                    if (condition)
+                    if (isCancelled)
                     {
                         message = LocalizedStrings.StringTable.GetString(13089);
                     }
@@ -1053,18 +1006,16 @@ namespace PSTConverterWizard
                     this.resetStatus();
                     MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
-                    condition = showCompletionNotice;
 
-                    if (condition)
+                    if (showCompletionNotice)
                     {
                         message = LocalizedStrings.StringTable.GetString(13264);
                         MainWindow.TopMostMessageBox.Show(message,
                             appCaption);
                     }
 
-                    condition = !Directory.Exists(outputPath);
 
-                    if (!condition)
+                    if (Directory.Exists(outputPath))
                     {
                         Process explorer =
                             Process.Start(LocalizedStrings.StringTable.GetString(13512), outputPath);
@@ -1119,9 +1070,8 @@ namespace PSTConverterWizard
                     // the loop.
                     try
                     {
-                        bool flag = isCancelled;
 
-                        if (flag)
+                        if (isCancelled)
                         {
                             break;
                         }
@@ -1131,9 +1081,8 @@ namespace PSTConverterWizard
                         string targetPath = string.Empty;
                         string fileName = string.Empty;
                         int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                        flag = separatorIndex == -1;
 
-                        if (!flag)
+                        if (separatorIndex != -1)
                         {
                             fileName = srcMboxFiles[i].ToString()
                                 .Substring(separatorIndex + 1);
@@ -1144,9 +1093,8 @@ namespace PSTConverterWizard
                                          LocalizedStrings.StringTable.GetString(2367);
                             // The folder and the side file are created only if the folder does not
                             // exist yet, so a rerun into the same output keeps what is there.
-                            flag = Directory.Exists(targetPath);
 
-                            if (!flag)
+                            if (!Directory.Exists(targetPath))
                             {
                                 DirectoryInfo targetDirectory =
                                     Directory.CreateDirectory(targetPath);
@@ -1172,9 +1120,8 @@ namespace PSTConverterWizard
                         {
                             storage.Dispose();
                         }
-                        flag = conversionActive;
 
-                        if (flag)
+                        if (conversionActive)
                         {
                             break;
                         }
@@ -1188,14 +1135,12 @@ namespace PSTConverterWizard
                     ++i;
                 }
 
-                bool stopped = conversionActive;
 
-                if (!stopped)
+                if (!conversionActive)
                 {
                     string message;
-                    bool condition = isCancelled;
 
-                    if (condition)
+                    if (isCancelled)
                     {
                         message = LocalizedStrings.StringTable.GetString(13089);
                     }
@@ -1212,18 +1157,16 @@ namespace PSTConverterWizard
                     this.resetStatus();
                     MainWindow.TopMostMessageBox.Show(message,
                         appCaption);
-                    condition = showCompletionNotice;
 
-                    if (condition)
+                    if (showCompletionNotice)
                     {
                         message = LocalizedStrings.StringTable.GetString(13264);
                         MainWindow.TopMostMessageBox.Show(message,
                             appCaption);
                     }
 
-                    condition = !Directory.Exists(outputPath);
 
-                    if (!condition)
+                    if (Directory.Exists(outputPath))
                     {
                         Process explorer =
                             Process.Start(LocalizedStrings.StringTable.GetString(13512), outputPath);
