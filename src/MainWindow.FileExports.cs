@@ -1,6 +1,6 @@
 /*
  * Runs one PST export per output mode, using eight methods that share the same loop. Each method
- * walks srcMboxFiles in order and opens each file as an Aspose PersonalStorage. It passes the root
+ * walks sourcePstFiles in order and opens each file as an Aspose PersonalStorage. It passes the root
  * folder to ReadFolderStructure with the method's own mode number and a destination folder, then
  * disposes the storage. Form fields carry the shared state: isCancelled stops the loop between
  * files, and a true conversionActive after a file makes the method clear the output folder, set
@@ -50,7 +50,7 @@ namespace PSTConverterWizard
 				// either break leaves i on the file that was being handled.
 				int i = 0;
 				
-				while (i < srcMboxFiles.Count)
+				while (i < sourcePstFiles.Count)
 				{
 					// Cancellation is checked here only, before each file starts. Files already
 					// exported stay where they are, and the summary below reports the cancel.
@@ -64,11 +64,11 @@ namespace PSTConverterWizard
 					// archive.pst. A path with no backslash gives -1, sInputFile stays empty, and
 					// the per-file folder name is then built from the destination and entry 2133
 					// alone.
-					int pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+					int pos = sourcePstFiles[i].ToString().LastIndexOf('\\');
 					
 					if (pos != - 1)
 					{
-						sInputFile = srcMboxFiles[i].ToString().Substring(pos + 1);
+						sInputFile = sourcePstFiles[i].ToString().Substring(pos + 1);
 					}
 					
 					string str = string.Empty;
@@ -90,12 +90,12 @@ namespace PSTConverterWizard
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
 					// A fresh storage object is opened for each source file and disposed right
 					// after its folders are walked.
-					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(sourcePstFiles[i].ToString());
 					// Starts the walk at the storage root, with a null parent, an empty string and
 					// null for the last two arguments. Output for this file is placed under str.
 					try
 					{
-						ReadFolderStructure(16, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+						ReadFolderStructure(16, pf.RootFolder, pf, null, str, sourcePstFiles[i].ToString(), "", null, null);
 					}
 					finally
 					{
@@ -195,7 +195,7 @@ namespace PSTConverterWizard
 			{
 				int i = 0;
 				
-				while (i < srcMboxFiles.Count)
+				while (i < sourcePstFiles.Count)
 				{
 					if (isCancelled)
 					{
@@ -203,11 +203,11 @@ namespace PSTConverterWizard
 					}
 					
 					string sInputFile = string.Empty;
-					int pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+					int pos = sourcePstFiles[i].ToString().LastIndexOf('\\');
 					
 					if (pos != - 1)
 					{
-						sInputFile = srcMboxFiles[i].ToString().Substring(pos + 1);
+						sInputFile = sourcePstFiles[i].ToString().Substring(pos + 1);
 					}
 					
 					string str = string.Empty;
@@ -225,12 +225,12 @@ namespace PSTConverterWizard
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
-					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(sourcePstFiles[i].ToString());
 					// Mode 17 selects the output handling inside ReadFolderStructure for this
 					// method.
 					try
 					{
-						ReadFolderStructure(17, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+						ReadFolderStructure(17, pf.RootFolder, pf, null, str, sourcePstFiles[i].ToString(), "", null, null);
 					}
 					finally
 					{
@@ -315,7 +315,7 @@ namespace PSTConverterWizard
 			{
 				int i = 0;
 				
-				while (i < srcMboxFiles.Count)
+				while (i < sourcePstFiles.Count)
 				{
 					if (isCancelled)
 					{
@@ -325,11 +325,11 @@ namespace PSTConverterWizard
 					string sInputFile = string.Empty;
 					// Strips the directory part of the source path. Without a backslash the name
 					// stays empty.
-					int pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+					int pos = sourcePstFiles[i].ToString().LastIndexOf('\\');
 					
 					if (pos != - 1)
 					{
-						sInputFile = srcMboxFiles[i].ToString().Substring(pos + 1);
+						sInputFile = sourcePstFiles[i].ToString().Substring(pos + 1);
 					}
 					
 					string str = string.Empty;
@@ -345,11 +345,11 @@ namespace PSTConverterWizard
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
-					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(sourcePstFiles[i].ToString());
 					// Mode 18 is passed with the same root-folder arguments as the other modes.
 					try
 					{
-						ReadFolderStructure(18, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+						ReadFolderStructure(18, pf.RootFolder, pf, null, str, sourcePstFiles[i].ToString(), "", null, null);
 					}
 					finally
 					{
@@ -433,7 +433,7 @@ namespace PSTConverterWizard
 			{
 				int i = 0;
 				
-				while (i < srcMboxFiles.Count)
+				while (i < sourcePstFiles.Count)
 				{
 					if (isCancelled)
 					{
@@ -441,11 +441,11 @@ namespace PSTConverterWizard
 					}
 					
 					string sInputFile = string.Empty;
-					int pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+					int pos = sourcePstFiles[i].ToString().LastIndexOf('\\');
 					
 					if (pos != - 1)
 					{
-						sInputFile = srcMboxFiles[i].ToString().Substring(pos + 1);
+						sInputFile = sourcePstFiles[i].ToString().Substring(pos + 1);
 					}
 					
 					string str = string.Empty;
@@ -463,12 +463,12 @@ namespace PSTConverterWizard
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
-					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(sourcePstFiles[i].ToString());
 					// Mode 19 is passed to the walk. The storage is disposed once the walk
 					// returns or throws.
 					try
 					{
-						ReadFolderStructure(19, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+						ReadFolderStructure(19, pf.RootFolder, pf, null, str, sourcePstFiles[i].ToString(), "", null, null);
 					}
 					finally
 					{
@@ -548,7 +548,7 @@ namespace PSTConverterWizard
 			{
 				int i = 0;
 				
-				while (i < srcMboxFiles.Count)
+				while (i < sourcePstFiles.Count)
 				{
 					if (isCancelled)
 					{
@@ -556,11 +556,11 @@ namespace PSTConverterWizard
 					}
 					
 					string sInputFile = string.Empty;
-					int pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+					int pos = sourcePstFiles[i].ToString().LastIndexOf('\\');
 					
 					if (pos != - 1)
 					{
-						sInputFile = srcMboxFiles[i].ToString().Substring(pos + 1);
+						sInputFile = sourcePstFiles[i].ToString().Substring(pos + 1);
 					}
 					
 					string str = string.Empty;
@@ -576,11 +576,11 @@ namespace PSTConverterWizard
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
-					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(sourcePstFiles[i].ToString());
 					// Mode 2 is passed to ReadFolderStructure for each opened storage.
 					try
 					{
-						ReadFolderStructure(2, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+						ReadFolderStructure(2, pf.RootFolder, pf, null, str, sourcePstFiles[i].ToString(), "", null, null);
 					}
 					finally
 					{
@@ -661,7 +661,7 @@ namespace PSTConverterWizard
 			{
 				int i = 0;
 				
-				while (i < srcMboxFiles.Count)
+				while (i < sourcePstFiles.Count)
 				{
 					if (isCancelled)
 					{
@@ -669,11 +669,11 @@ namespace PSTConverterWizard
 					}
 					
 					string sInputFile = string.Empty;
-					int pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+					int pos = sourcePstFiles[i].ToString().LastIndexOf('\\');
 					
 					if (pos != - 1)
 					{
-						sInputFile = srcMboxFiles[i].ToString().Substring(pos + 1);
+						sInputFile = sourcePstFiles[i].ToString().Substring(pos + 1);
 					}
 					
 					string str = string.Empty;
@@ -689,11 +689,11 @@ namespace PSTConverterWizard
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
-					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(sourcePstFiles[i].ToString());
 					// Mode 1 is passed to the walk for each source file in list order.
 					try
 					{
-						ReadFolderStructure(1, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+						ReadFolderStructure(1, pf.RootFolder, pf, null, str, sourcePstFiles[i].ToString(), "", null, null);
 					}
 					finally
 					{
@@ -787,7 +787,7 @@ namespace PSTConverterWizard
 				
 				int i = 0;
 				
-				while (i < srcMboxFiles.Count)
+				while (i < sourcePstFiles.Count)
 				{
 					if (isCancelled)
 					{
@@ -795,11 +795,11 @@ namespace PSTConverterWizard
 					}
 					
 					string sInputFile = string.Empty;
-					int pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+					int pos = sourcePstFiles[i].ToString().LastIndexOf('\\');
 					
 					if (pos != - 1)
 					{
-						sInputFile = srcMboxFiles[i].ToString().Substring(pos + 1);
+						sInputFile = sourcePstFiles[i].ToString().Substring(pos + 1);
 					}
 					
 					string str = string.Empty;
@@ -815,11 +815,11 @@ namespace PSTConverterWizard
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
-					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(sourcePstFiles[i].ToString());
 					// Mode 5 is passed to the walk, which runs after the converter setup above.
 					try
 					{
-						ReadFolderStructure(5, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+						ReadFolderStructure(5, pf.RootFolder, pf, null, str, sourcePstFiles[i].ToString(), "", null, null);
 					}
 					finally
 					{
@@ -902,7 +902,7 @@ namespace PSTConverterWizard
 			{
 				int i = 0;
 				
-				while (i < srcMboxFiles.Count)
+				while (i < sourcePstFiles.Count)
 				{
 					if (isCancelled)
 					{
@@ -910,11 +910,11 @@ namespace PSTConverterWizard
 					}
 					
 					string sInputFile = string.Empty;
-					int pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+					int pos = sourcePstFiles[i].ToString().LastIndexOf('\\');
 					
 					if (pos != - 1)
 					{
-						sInputFile = srcMboxFiles[i].ToString().Substring(pos + 1);
+						sInputFile = sourcePstFiles[i].ToString().Substring(pos + 1);
 					}
 					
 					string str = string.Empty;
@@ -930,12 +930,12 @@ namespace PSTConverterWizard
 					}
 					
 					Aspose.Email.Storage.Pst.PersonalStorage pf = null;
-					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+					pf = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(sourcePstFiles[i].ToString());
 					// Mode 6 is passed to the walk, with this file's destination folder as the
 					// output base.
 					try
 					{
-						ReadFolderStructure(6, pf.RootFolder, pf, null, str, srcMboxFiles[i].ToString(), "", null, null);
+						ReadFolderStructure(6, pf.RootFolder, pf, null, str, sourcePstFiles[i].ToString(), "", null, null);
 					}
 					finally
 					{

@@ -29,7 +29,7 @@ namespace PSTConverterWizard
 
             try
             {
-                srcMboxFiles.Clear();
+                sourcePstFiles.Clear();
 
                 FolderSelectDialog fsd0 = new FolderSelectDialog();
 

@@ -262,7 +262,7 @@ namespace PSTConverterWizard
 
                 // isCancelled is checked before each file, so a cancel takes effect between
                 // archives and not in the middle of one.
-                for (int n = 0; n < srcMboxFiles.Count; n++)
+                for (int n = 0; n < sourcePstFiles.Count; n++)
                 {
                     try
                     {
@@ -275,11 +275,11 @@ namespace PSTConverterWizard
                         // The database name is the file name after the last backslash with its
                         // last four characters removed, so C:\mail\box.pst gives box. A path with
                         // no backslash leaves the name empty.
-                        Int32 LastIndex = srcMboxFiles[n].ToString().LastIndexOf('\\');
+                        Int32 LastIndex = sourcePstFiles[n].ToString().LastIndexOf('\\');
 
                         if (LastIndex != -1)
                         {
-                            NewNSFFile = srcMboxFiles[n].ToString().Substring(LastIndex + 1);
+                            NewNSFFile = sourcePstFiles[n].ToString().Substring(LastIndex + 1);
                             NewNSFFile = NewNSFFile.Substring(0, NewNSFFile.Length - 4);
                         }
 
@@ -302,12 +302,12 @@ namespace PSTConverterWizard
                             ((Domino.IDatabase)MainNotesDb).GrantAccess(StringTable.GetString(12949), Domino.ACLLEVEL.ACLLEVEL_READER);
 
                             // Open the PST File
-                            ps = PersonalStorage.FromFile(srcMboxFiles[n].ToString());
+                            ps = PersonalStorage.FromFile(sourcePstFiles[n].ToString());
 
                             // Call the recursive function for export folders
                             try
                             {
-                                ReadFolderStructure(10, ps.RootFolder, ps, null, "", srcMboxFiles[n].ToString(), "", null, null);
+                                ReadFolderStructure(10, ps.RootFolder, ps, null, "", sourcePstFiles[n].ToString(), "", null, null);
                             }
                             finally
                             {
@@ -423,7 +423,7 @@ namespace PSTConverterWizard
 
             try
             {
-                for (LoopVar = 0; LoopVar < srcMboxFiles.Count; LoopVar++)
+                for (LoopVar = 0; LoopVar < sourcePstFiles.Count; LoopVar++)
                 {
                     try
                     {
@@ -438,11 +438,11 @@ namespace PSTConverterWizard
 
                         NewNSFFile = string.Empty;
 
-                        LastIndex = srcMboxFiles[LoopVar].ToString().LastIndexOf('\\');
+                        LastIndex = sourcePstFiles[LoopVar].ToString().LastIndexOf('\\');
 
                         if (LastIndex != -1)
                         {
-                            NewNSFFile = srcMboxFiles[LoopVar].ToString().Substring(LastIndex + 1);
+                            NewNSFFile = sourcePstFiles[LoopVar].ToString().Substring(LastIndex + 1);
                             NewNSFFile = NewNSFFile.Substring(0, NewNSFFile.Length - 4);
                         }
 
@@ -465,15 +465,15 @@ namespace PSTConverterWizard
                         // These fields give the open client and the current source path to the
                         // folder walk and to other code that reads them.
                         activeImapClient = objMaildump;
-                        currentSourcePath = srcMboxFiles[LoopVar].ToString();
+                        currentSourcePath = sourcePstFiles[LoopVar].ToString();
 
-                        pst = PersonalStorage.FromFile(srcMboxFiles[LoopVar].ToString());
+                        pst = PersonalStorage.FromFile(sourcePstFiles[LoopVar].ToString());
                         // The mode value, the remote folder name, exchangeTargetFolder and the
                         // client are all passed to ReadFolderStructure, which starts at the
                         // archive's root folder.
                         try
                         {
-                            ReadFolderStructure(21, pst.RootFolder, pst, null, fetchus, srcMboxFiles[LoopVar].ToString(), "", exchangeTargetFolder, objMaildump);
+                            ReadFolderStructure(21, pst.RootFolder, pst, null, fetchus, sourcePstFiles[LoopVar].ToString(), "", exchangeTargetFolder, objMaildump);
                         }
                         finally
                         {
@@ -556,7 +556,7 @@ namespace PSTConverterWizard
 
             try
             {
-                for (fileCounter = 0; fileCounter < srcMboxFiles.Count; fileCounter++)
+                for (fileCounter = 0; fileCounter < sourcePstFiles.Count; fileCounter++)
                 {
                     try
                     {
@@ -568,11 +568,11 @@ namespace PSTConverterWizard
                         String firstFolder = string.Empty;
                         // currentFileName keeps the file name with its extension, while
                         // firstFolder drops the last four characters, so inbox.pst gives inbox.
-                        Int32 firstIndex = srcMboxFiles[fileCounter].ToString().LastIndexOf('\\');
+                        Int32 firstIndex = sourcePstFiles[fileCounter].ToString().LastIndexOf('\\');
 
                         if (firstIndex != -1)
                         {
-                            firstFolder = srcMboxFiles[fileCounter].ToString().Substring(firstIndex + 1);
+                            firstFolder = sourcePstFiles[fileCounter].ToString().Substring(firstIndex + 1);
                             currentFileName = firstFolder;
                             firstFolder = firstFolder.Substring(0, firstFolder.Length - 4);
                         }
@@ -587,12 +587,12 @@ namespace PSTConverterWizard
                         // CreateFolder returns the new folder's information, which is stored in
                         // exchangeTargetFolder and passed to ReadFolderStructure as the target.
                         exchangeTargetFolder = client.CreateFolder(rootUri, fetchus);
-                        currentSourcePath = srcMboxFiles[fileCounter].ToString();
+                        currentSourcePath = sourcePstFiles[fileCounter].ToString();
 
-                        pst = PersonalStorage.FromFile(srcMboxFiles[fileCounter].ToString());
+                        pst = PersonalStorage.FromFile(sourcePstFiles[fileCounter].ToString());
                         try
                         {
-                            ReadFolderStructure(11, pst.RootFolder, pst, null, "", srcMboxFiles[fileCounter].ToString(), "", exchangeTargetFolder, null);
+                            ReadFolderStructure(11, pst.RootFolder, pst, null, "", sourcePstFiles[fileCounter].ToString(), "", exchangeTargetFolder, null);
                         }
                         finally
                         {

@@ -87,7 +87,7 @@ namespace PSTConverterWizard
         /// Full paths of the source stores, each opened with PersonalStorage.FromFile in list
         /// order.
         /// </summary>
-        public ArrayList srcMboxFiles=new ArrayList();
+        public ArrayList sourcePstFiles=new ArrayList();
         
         
         /// <summary>
@@ -112,22 +112,22 @@ namespace PSTConverterWizard
                     currentStorage = PersonalStorage.Create(outputPathBox.Text.Trim(), FileFormatVersion.Unicode);
                     currentStorage.Store.ChangeDisplayName(pstDisplayName);
                 }
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < sourcePstFiles.Count; i++)
                 {
                     try
                     {
                         if (isCancelled == true) break;
 
-                        PersonalStorage pstMbox = null;
+                        PersonalStorage sourcePst = null;
                         String srcFldrName = string.Empty;
                         
                         // The folder name is the file name without its last four characters. For
                         // example, C:\mail\inbox.pst gives spPos at the last backslash, then
                         // inbox.pst, then inbox. With no backslash the name stays empty.
-                        int spPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        int spPos = sourcePstFiles[i].ToString().LastIndexOf('\\');
                         if (spPos != -1)
                         {
-                            srcFldrName = srcMboxFiles[i].ToString().Substring(spPos + 1);
+                            srcFldrName = sourcePstFiles[i].ToString().Substring(spPos + 1);
                             srcFldrName = srcFldrName.Substring(0, srcFldrName.Length - 4);
                         }
                     
@@ -191,19 +191,19 @@ namespace PSTConverterWizard
                         }
 
                         //Read mbox file and load into collection
-                        currentSourcePath = srcMboxFiles[i].ToString();
+                        currentSourcePath = sourcePstFiles[i].ToString();
                       
-                        pstMbox = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                        sourcePst = PersonalStorage.FromFile(sourcePstFiles[i].ToString());
 
                         // The source store is released right after its folder tree has been walked
                         // into the target folder, or has failed to.
                         try
                         {
-                            ReadFolderStructure(0, pstMbox.RootFolder, pstMbox, srcFldrInfo, "", srcMboxFiles[i].ToString(), "", null,null);
+                            ReadFolderStructure(0, sourcePst.RootFolder, sourcePst, srcFldrInfo, "", sourcePstFiles[i].ToString(), "", null,null);
                         }
                         finally
                         {
-                            pstMbox.Dispose();
+                            sourcePst.Dispose();
                         }
 
                         
@@ -212,7 +212,7 @@ namespace PSTConverterWizard
                     catch (Exception exp)
                     {
                         // A source that fails to open or convert is reported, and the batch goes on.
-                        TopMostMessageBox.Show(srcMboxFiles[i].ToString() + "\n\n" + exp.Message, appCaption);
+                        TopMostMessageBox.Show(sourcePstFiles[i].ToString() + "\n\n" + exp.Message, appCaption);
                     }
                 
                 }

@@ -136,7 +136,7 @@ namespace PSTConverterWizard
         {
             if (fileDialog.ShowDialog(this) != DialogResult.OK)
                 return;
-            srcMboxFiles.Clear();
+            sourcePstFiles.Clear();
             filesChosen = true;
             folderPathBox.Text = fileDialog.FileName.Replace('/', '\\');
         }

@@ -1,5 +1,5 @@
 /*
- * Exports each mailbox file listed in srcMboxFiles. Each one is opened with Aspose.Email's
+ * Exports each mailbox file listed in sourcePstFiles. Each one is opened with Aspose.Email's
  * PersonalStorage, and its root folder is passed to ReadFolderStructure together with a mode
  * number specific to each method and a target folder built from outputPathBox and the file's name.
  * The Word-based methods first set up a SautinSoft UseOffice instance in the shared wordConverter
@@ -69,7 +69,7 @@ namespace PSTConverterWizard
                 // Files are handled in list order. The loop stops early if isCancelled is set
                 // before a file or conversionActive is set after one; with an empty list it does
                 // nothing and goes straight to the report.
-                while (i < srcMboxFiles.Count)
+                while (i < sourcePstFiles.Count)
                 {
                     // This loop checks isCancelled only between files, so a file already being
                     // read is not interrupted by this check.
@@ -83,11 +83,11 @@ namespace PSTConverterWizard
                     // The file name is the text after the last backslash. For example,
                     // C:\Mail\box.pst gives index 7 and fileName box.pst; a path with no backslash
                     // leaves fileName empty.
-                    int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                    int separatorIndex = sourcePstFiles[i].ToString().LastIndexOf('\\');
 
                     if (separatorIndex != -1)
                     {
-                        fileName = srcMboxFiles[i].ToString()
+                        fileName = sourcePstFiles[i].ToString()
                             .Substring(separatorIndex + 1);
                     }
 
@@ -115,14 +115,14 @@ namespace PSTConverterWizard
                     // The storage is opened per file and disposed once ReadFolderStructure
                     // returns or throws, so only one mailbox is open at a time.
                     storage =
-                        PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                        PersonalStorage.FromFile(sourcePstFiles[i].ToString());
                     // Mode 7 picks this method's output handling in ReadFolderStructure. The null
                     // and empty-string arguments are the same in every export method here.
                     try
                     {
                         this.ReadFolderStructure(7, storage.RootFolder,
                             storage, null, targetPath,
-                            srcMboxFiles[i].ToString(), "", null, null);
+                            sourcePstFiles[i].ToString(), "", null, null);
                     }
                     finally
                     {
@@ -280,9 +280,9 @@ namespace PSTConverterWizard
 
                 int i = 0;
 
-                // Each pass handles one entry of srcMboxFiles. The entry's ToString text is used
+                // Each pass handles one entry of sourcePstFiles. The entry's ToString text is used
                 // both as the path to open and as the source path passed on.
-                while (i < srcMboxFiles.Count)
+                while (i < sourcePstFiles.Count)
                 {
 
                     if (isCancelled)
@@ -291,11 +291,11 @@ namespace PSTConverterWizard
                     }
 
                     string fileName = string.Empty;
-                    int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                    int separatorIndex = sourcePstFiles[i].ToString().LastIndexOf('\\');
 
                     if (separatorIndex != -1)
                     {
-                        fileName = srcMboxFiles[i].ToString()
+                        fileName = sourcePstFiles[i].ToString()
                             .Substring(separatorIndex + 1);
                     }
 
@@ -317,13 +317,13 @@ namespace PSTConverterWizard
 
                     // FromFile throws for a file it cannot open, which ends the loop through the
                     // outer catch.
-                    PersonalStorage storage = PersonalStorage.FromFile(srcMboxFiles[i].ToString
+                    PersonalStorage storage = PersonalStorage.FromFile(sourcePstFiles[i].ToString
                         ());
                     try
                     {
                         this.ReadFolderStructure(8, storage.RootFolder,
                             storage, null, targetPath,
-                            srcMboxFiles[i].ToString(), "", null, null);
+                            sourcePstFiles[i].ToString(), "", null, null);
                     }
                     finally
                     {
@@ -463,7 +463,7 @@ namespace PSTConverterWizard
 
                 int i = 0;
 
-                while (i < srcMboxFiles.Count)
+                while (i < sourcePstFiles.Count)
                 {
 
                     if (isCancelled)
@@ -474,11 +474,11 @@ namespace PSTConverterWizard
                     string fileName = string.Empty;
                     // Splitting on the last backslash keeps only the final path segment, for
                     // example D:\A\B\x.pst gives x.pst.
-                    int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                    int separatorIndex = sourcePstFiles[i].ToString().LastIndexOf('\\');
 
                     if (separatorIndex != -1)
                     {
-                        fileName = srcMboxFiles[i].ToString()
+                        fileName = sourcePstFiles[i].ToString()
                             .Substring(separatorIndex + 1);
                     }
 
@@ -501,14 +501,14 @@ namespace PSTConverterWizard
 
                     PersonalStorage storage = null;
                     storage =
-                        PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                        PersonalStorage.FromFile(sourcePstFiles[i].ToString());
                     // Mode 20 is passed together with the same target and source path as the other
                     // Word exports.
                     try
                     {
                         this.ReadFolderStructure(20, storage.RootFolder,
                             storage, null, targetPath,
-                            srcMboxFiles[i].ToString(), "", null, null);
+                            sourcePstFiles[i].ToString(), "", null, null);
                     }
                     finally
                     {
@@ -607,7 +607,7 @@ namespace PSTConverterWizard
             {
                 int i = 0;
 
-                while (i < srcMboxFiles.Count)
+                while (i < sourcePstFiles.Count)
                 {
 
                     if (isCancelled)
@@ -616,13 +616,13 @@ namespace PSTConverterWizard
                     }
 
                     string fileName = string.Empty;
-                    int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                    int separatorIndex = sourcePstFiles[i].ToString().LastIndexOf('\\');
 
                     if (separatorIndex != -1)
                     {
                         // currentFileName is updated only when the path contains a backslash. For
                         // a bare name it keeps the value from the previous file or run.
-                        fileName = srcMboxFiles[i].ToString()
+                        fileName = sourcePstFiles[i].ToString()
                             .Substring(separatorIndex + 1);
                         currentFileName = fileName;
                     }
@@ -636,13 +636,13 @@ namespace PSTConverterWizard
 
                     PersonalStorage storage = null;
                     storage =
-                        PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                        PersonalStorage.FromFile(sourcePstFiles[i].ToString());
                     // Mode 3 output is written under the per-file folder created just above.
                     try
                     {
                         this.ReadFolderStructure(3, storage.RootFolder,
                             storage, null, targetPath,
-                            srcMboxFiles[i].ToString(), "", null, null);
+                            sourcePstFiles[i].ToString(), "", null, null);
                     }
                     finally
                     {
@@ -738,7 +738,7 @@ namespace PSTConverterWizard
             {
                 int i = 0;
 
-                while (i < srcMboxFiles.Count)
+                while (i < sourcePstFiles.Count)
                 {
 
                     if (isCancelled)
@@ -747,11 +747,11 @@ namespace PSTConverterWizard
                     }
 
                     string fileName = string.Empty;
-                    int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                    int separatorIndex = sourcePstFiles[i].ToString().LastIndexOf('\\');
 
                     if (separatorIndex != -1)
                     {
-                        fileName = srcMboxFiles[i].ToString()
+                        fileName = sourcePstFiles[i].ToString()
                             .Substring(separatorIndex + 1);
                     }
 
@@ -773,14 +773,14 @@ namespace PSTConverterWizard
 
                     PersonalStorage storage = null;
                     storage =
-                        PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                        PersonalStorage.FromFile(sourcePstFiles[i].ToString());
                     // Mode 4 receives the folder chosen above, which is either the root output or
                     // a per-file folder.
                     try
                     {
                         this.ReadFolderStructure(4, storage.RootFolder,
                             storage, null, targetPath,
-                            srcMboxFiles[i].ToString(), "", null, null);
+                            sourcePstFiles[i].ToString(), "", null, null);
                     }
                     finally
                     {
@@ -875,7 +875,7 @@ namespace PSTConverterWizard
             {
                 int i = 0;
 
-                while (i < srcMboxFiles.Count)
+                while (i < sourcePstFiles.Count)
                 {
 
                     if (isCancelled)
@@ -884,11 +884,11 @@ namespace PSTConverterWizard
                     }
 
                     string fileName = string.Empty;
-                    int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                    int separatorIndex = sourcePstFiles[i].ToString().LastIndexOf('\\');
 
                     if (separatorIndex != -1)
                     {
-                        fileName = srcMboxFiles[i].ToString()
+                        fileName = sourcePstFiles[i].ToString()
                             .Substring(separatorIndex + 1);
                     }
 
@@ -899,12 +899,12 @@ namespace PSTConverterWizard
                     DirectoryInfo targetDirectory =
                         Directory.CreateDirectory(targetPath);
                     PersonalStorage storage =
-                        PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                        PersonalStorage.FromFile(sourcePstFiles[i].ToString());
                     try
                     {
                         this.ReadFolderStructure(9, storage.RootFolder,
                             storage, null, targetPath,
-                            srcMboxFiles[i].ToString(), "", null, null);
+                            sourcePstFiles[i].ToString(), "", null, null);
                     }
                     finally
                     {
@@ -1063,7 +1063,7 @@ namespace PSTConverterWizard
             {
                 int i = 0;
 
-                while (i < srcMboxFiles.Count)
+                while (i < sourcePstFiles.Count)
                 {
                     // The per-file try means a file that fails to open or convert is reported and
                     // skipped without ending the run. The break statements inside it still leave
@@ -1080,11 +1080,11 @@ namespace PSTConverterWizard
                         // empty path is then passed to ReadFolderStructure.
                         string targetPath = string.Empty;
                         string fileName = string.Empty;
-                        int separatorIndex = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        int separatorIndex = sourcePstFiles[i].ToString().LastIndexOf('\\');
 
                         if (separatorIndex != -1)
                         {
-                            fileName = srcMboxFiles[i].ToString()
+                            fileName = sourcePstFiles[i].ToString()
                                 .Substring(separatorIndex + 1);
                             // The folder name is the output text, a backslash, the source file
                             // name and entry 2367, for example C:\Out plus box.pst gives
@@ -1108,13 +1108,13 @@ namespace PSTConverterWizard
 
                         PersonalStorage storage = null;
                         storage =
-                            PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                            PersonalStorage.FromFile(sourcePstFiles[i].ToString());
                         // Dispose runs whether ReadFolderStructure returns normally or throws.
                         try
                         {
                             this.ReadFolderStructure(12, storage.RootFolder,
                                 storage, null, targetPath,
-                                srcMboxFiles[i].ToString(), "", null, null);
+                                sourcePstFiles[i].ToString(), "", null, null);
                         }
                         finally
                         {
@@ -1129,7 +1129,7 @@ namespace PSTConverterWizard
                     catch (Exception ex)
                     {
                         // The failing file is reported before the run goes on with the next one.
-                        MainWindow.TopMostMessageBox.Show(srcMboxFiles[i].ToString() + "\n\n" + ex.Message, appCaption);
+                        MainWindow.TopMostMessageBox.Show(sourcePstFiles[i].ToString() + "\n\n" + ex.Message, appCaption);
                     }
 
                     ++i;

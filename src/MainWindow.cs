@@ -1,7 +1,7 @@
 /*
  * Drives the wizard's buttons and starts the conversion. Next moves through the tab pages and
  * checks each page before moving on: page 3 needs a source folder and rebuilds the tree, and page
- * 4 turns the ticked tree nodes into a list of distinct mailbox files in srcMboxFiles. From page 5
+ * 4 turns the ticked tree nodes into a list of distinct mailbox files in sourcePstFiles. From page 5
  * on, Next either starts a worker picked by operationMode or, while one runs, asks whether to
  * cancel. The state shared by these handlers is wizardStep, workerThread, isCancelled and the text
  * of actionButton. That text also serves as the running flag that decides which of the two actions
@@ -62,7 +62,7 @@ namespace PSTConverterWizard
 					}
 					// The file list is rebuilt from scratch on every visit to page 4, so going
 					// back and ticking different nodes replaces the earlier choice.
-					srcMboxFiles.Clear();
+					sourcePstFiles.Clear();
 					strSourceDirectory = folderPathBox.Text;
 					ListSelectedPath = lststrSelectedPath;
 
@@ -97,9 +97,9 @@ namespace PSTConverterWizard
 
 							// A linear, case-sensitive comparison keeps one entry per file when
 							// several folders inside the same mailbox are ticked.
-							for (int j = 0; j < srcMboxFiles.Count; j++)
+							for (int j = 0; j < sourcePstFiles.Count; j++)
 							{
-								if (mailpath == srcMboxFiles[j].ToString())
+								if (mailpath == sourcePstFiles[j].ToString())
 								{
 									ifexists = true;
 									break;
@@ -107,7 +107,7 @@ namespace PSTConverterWizard
 							}
 							if (!ifexists)
 							{
-								srcMboxFiles.Add(mailpath);
+								sourcePstFiles.Add(mailpath);
 							}
 						}
 					}
@@ -146,9 +146,9 @@ namespace PSTConverterWizard
 
 							// The progress bar counts whole mailbox files, so an empty list is
 							// refused just below before any output is touched.
-							conversionProgress.Maximum = srcMboxFiles.Count;
+							conversionProgress.Maximum = sourcePstFiles.Count;
 
-							if (srcMboxFiles.Count == 0)
+							if (sourcePstFiles.Count == 0)
 							{
 								string messageBox =
 									LocalizedStrings.StringTable.GetString(

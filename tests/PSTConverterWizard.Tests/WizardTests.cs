@@ -80,7 +80,7 @@ namespace PSTConverterWizard.Tests
                 h.Tick("example.pst");
                 Assert.True(h.Ui(() => WizardHarness.AllNodes(Control<TreeView>(h, "folderTree").Nodes).Where(n => n.Level > 2).All(n => n.Checked)));
                 h.Next();
-                Assert.Equal(new[] { store.Replace('/', '\\') }, h.Get<ArrayList>("srcMboxFiles").Cast<string>());
+                Assert.Equal(new[] { store.Replace('/', '\\') }, h.Get<ArrayList>("sourcePstFiles").Cast<string>());
                 Assert.True(h.Ui(() => Control<Panel>(h, "Panelinfo").Visible));
 
                 h.Click("HandleStopClick");
@@ -131,7 +131,7 @@ namespace PSTConverterWizard.Tests
                 h.Ui(() => Control<TextBox>(h, "outputPathBox").Text = " ");
                 h.Run();
                 Assert.Equal("2389", h.Messages.Last());
-                h.Get<ArrayList>("srcMboxFiles").Clear();
+                h.Get<ArrayList>("sourcePstFiles").Clear();
                 h.Run();
                 Assert.Equal("2025", h.Messages.Last());
             }
