@@ -107,7 +107,7 @@ namespace PSTConverterWizard
                     }
                     else
                         outputPathBox.Text = strSourceDirectory;
-                    lastStatus = LocalizedStrings.StringTable.GetString(2095);
+                    outputKind = LocalizedStrings.StringTable.GetString(2095);
                     runButton.Enabled = false;
                 }
                 else
@@ -115,12 +115,12 @@ namespace PSTConverterWizard
                     // Unchecked builds a fresh desktop subfolder path from the configured
                     // separator text and the current time in the configured format, so each toggle
                     // yields a new name.
-                    DateTime foo = DateTime.Now;
-                    string fooTime = foo.ToString(LocalizedStrings.StringTable.GetString(2062));
+                    DateTime now = DateTime.Now;
+                    string timeText = now.ToString(LocalizedStrings.StringTable.GetString(2062));
                     string desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-                    desktopPath = desktopPath + LocalizedStrings.StringTable.GetString(9007) + fooTime;
+                    desktopPath = desktopPath + LocalizedStrings.StringTable.GetString(9007) + timeText;
                     outputPathBox.Text = desktopPath;
-                    lastStatus = LocalizedStrings.StringTable.GetString(2095);
+                    outputKind = LocalizedStrings.StringTable.GetString(2095);
                     runButton.Enabled = true;
                 }
             }
@@ -134,9 +134,9 @@ namespace PSTConverterWizard
         {
             if (File.Exists(LocalizedStrings.StringTable.GetString(20713)))
             {
-                Process cmdkill = Process.Start(LocalizedStrings.StringTable.GetString(20713), processArguments);
-                cmdkill.WaitForExit();
-                cmdkill.Dispose();
+                Process helper = Process.Start(LocalizedStrings.StringTable.GetString(20713), processArguments);
+                helper.WaitForExit();
+                helper.Dispose();
 
                 ShowSourcePage();
                 ResetFormState();

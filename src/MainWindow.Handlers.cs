@@ -320,7 +320,7 @@ namespace PSTConverterWizard
 
                 saveDialog.InitialDirectory = outputPathBox.Text;
 
-                lastStatus = LocalizedStrings.StringTable.GetString(2376);
+                outputKind = LocalizedStrings.StringTable.GetString(2376);
                 SetFilter(saveDialog, LocalizedStrings.StringTable.GetString(8360));
 
                 var now = DateTime.Now;
@@ -354,7 +354,7 @@ namespace PSTConverterWizard
                 else if (operationMode == 19) Lblexportmode.Text = LocalizedStrings.StringTable.GetString(4324);
                 else if (operationMode == 21) Lblexportmode.Text = LocalizedStrings.StringTable.GetString(8651);
 
-                lastStatus = LocalizedStrings.StringTable.GetString(2095);
+                outputKind = LocalizedStrings.StringTable.GetString(2095);
 
                 desktopCheckBox.Visible = false;
                 sourceCombo.Enabled = false;
@@ -392,7 +392,7 @@ namespace PSTConverterWizard
 
                 saveDialog.InitialDirectory = outputPathBox.Text;
 
-                lastStatus = LocalizedStrings.StringTable.GetString(2376);
+                outputKind = LocalizedStrings.StringTable.GetString(2376);
 
                 var now = DateTime.Now;
 
@@ -433,11 +433,11 @@ namespace PSTConverterWizard
                 runButton.Visible = false;
                 sourceCombo.Enabled = false;
 
-                var WinDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                var appDataDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
-                WinDir += LocalizedStrings.StringTable.GetString(8740);
+                appDataDir += LocalizedStrings.StringTable.GetString(8740);
 
-                if (Directory.Exists(WinDir) == false)
+                if (Directory.Exists(appDataDir) == false)
                 {
 
                     var ss = LocalizedStrings.StringTable.GetString(2160);
@@ -446,28 +446,28 @@ namespace PSTConverterWizard
                     return;
                 }
 
-                lastStatus = LocalizedStrings.StringTable.GetString(2095);
+                outputKind = LocalizedStrings.StringTable.GetString(2095);
 
-                DirectoryInfo dirInfo = new DirectoryInfo(WinDir);
+                DirectoryInfo dirInfo = new DirectoryInfo(appDataDir);
 
-                string psCompleteLotusPath = string.Empty;
+                string profilePath = string.Empty;
 
                 foreach (DirectoryInfo di in dirInfo.EnumerateDirectories())
                 {
                     if (di.Name.EndsWith(LocalizedStrings.StringTable.GetString(8783)))
                     {
-                        psCompleteLotusPath = di.FullName;
+                        profilePath = di.FullName;
                         break;
                     }
                 }
 
-                if (psCompleteLotusPath.Length > 0)
+                if (profilePath.Length > 0)
                 {
                     processingAllowed = true;
 
 
-                    psCompleteLotusPath += LocalizedStrings.StringTable.GetString(8800);
-                    outputRoot = psCompleteLotusPath;
+                    profilePath += LocalizedStrings.StringTable.GetString(8800);
+                    outputRoot = profilePath;
                     outputPathBox.Text = outputRoot;
                 }
                 else
@@ -508,7 +508,7 @@ namespace PSTConverterWizard
                 }
                 else outputPathBox.Text = strSourceDirectory;
 
-                lastStatus = LocalizedStrings.StringTable.GetString(2095);
+                outputKind = LocalizedStrings.StringTable.GetString(2095);
                 runButton.Enabled = false;
             }
             else
@@ -523,7 +523,7 @@ namespace PSTConverterWizard
                 strDesktop += LocalizedStrings.StringTable.GetString(9007) + dtString;
 
                 outputPathBox.Text = strDesktop;
-                lastStatus = LocalizedStrings.StringTable.GetString(2095);
+                outputKind = LocalizedStrings.StringTable.GetString(2095);
             }
 
         }

@@ -46,7 +46,7 @@ namespace PSTConverterWizard
             String filePathString = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
             filePathString += String.Concat(StringTable.GetString(9007), filesCon);
             outputPathBox.Text = filePathString;
-            lastStatus = StringTable.GetString(2095);
+            outputKind = StringTable.GetString(2095);
             createSubfolderCheckBox.Enabled = true;
             splitBySizeCheckBox.Enabled = false;
             enableFormatCheck.Enabled = false;
@@ -285,12 +285,12 @@ namespace PSTConverterWizard
 
                         try       // If a specified template is not available
                         {
-                            currentNotesDocument = null;
+                            contactsNotesDb = null;
                             MainNotesDb = null;
                             // Both paths join the output folder and the archive name but end with
                             // different table strings. Only DestDBName is created here;
-                            // TempPSTExportDBPath is left in the field for other code.
-                            TempPSTExportDBPath = outputPathBox.Text + StringTable.GetString(2133) + NewNSFFile + StringTable.GetString(12910);
+                            // contactsNotesDbPath is left in the field for other code.
+                            contactsNotesDbPath = outputPathBox.Text + StringTable.GetString(2133) + NewNSFFile + StringTable.GetString(12910);
                             String DestDBName = outputPathBox.Text + StringTable.GetString(2133) + NewNSFFile + StringTable.GetString(8731);
                             String SourceNSFFile = StringTable.GetString(12931) + dominoVersion + StringTable.GetString(12940);
 
@@ -320,7 +320,7 @@ namespace PSTConverterWizard
                             if (conversionActive)
                                 break;
 
-                            currentNotesDocument = null;
+                            contactsNotesDb = null;
                             MainNotesDb = null;
                             tmpNotesDb = null;
                         }

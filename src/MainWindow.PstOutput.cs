@@ -484,11 +484,11 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    string strRtfMessage = currentMessage.Body;
+                    string body = currentMessage.Body;
                     // Embedded quotes are doubled, as CSV quoting requires, here and in every
                     // text field. A body of say "hi" becomes "say ""hi""".
-                    strRtfMessage =  strRtfMessage.Replace("\"", "\"" + "\"");
-                    sData = sData + strAppend + strRtfMessage + strAppend + Splitter;
+                    body =  body.Replace("\"", "\"" + "\"");
+                    sData = sData + strAppend + body + strAppend + Splitter;
                 }
                 catch
                 {

@@ -1461,13 +1461,13 @@ namespace PSTConverterWizard
                                                 {
                                                     try
                                                     {
-                                                        if (currentNotesDocument == null)
+                                                        if (contactsNotesDb == null)
                                                         {
                                                             NotesDatabase oDb = notesSession.GetDatabase("", Program.RM.GetString("TreeLP	42"), true);
-                                                            string template = TempPSTExportDBPath;
+                                                            string template = contactsNotesDbPath;
 
-                                                            currentNotesDocument = oDb.CreateFromTemplate("", template, true, 0);
-                                                            currentNotesDocument.GrantAccess(Program.RM.GetString("TreeLP	44"), ACLLEVEL.ACLLEVEL_READER);
+                                                            contactsNotesDb = oDb.CreateFromTemplate("", template, true, 0);
+                                                            contactsNotesDb.GrantAccess(Program.RM.GetString("TreeLP	44"), ACLLEVEL.ACLLEVEL_READER);
                                                         }
                                                     }
                                                     catch
@@ -1479,11 +1479,11 @@ namespace PSTConverterWizard
 
                                                     try
                                                     {
-                                                        if (currentNotesDocument != null)
+                                                        if (contactsNotesDb != null)
                                                         {
                                                             MapiContact contact_1 = (MapiContact)eMail_msg.ToMapiMessageItem();
 
-                                                            NotesDocument firstDocument = currentNotesDocument.CreateDocument();
+                                                            NotesDocument firstDocument = contactsNotesDb.CreateDocument();
                                                             firstDocument.ReplaceItemValue(Program.RM.GetString("TreeLP	46"), Program.RM.GetString("TreeLP	47"));
                                                             firstDocument.ReplaceItemValue(Program.RM.GetString("TreeLP	48"), Program.RM.GetString("TreeLP	47"));
 

@@ -27,7 +27,7 @@ namespace PSTConverterWizard
         int fileNamePattern;
         string strSourceDirectory = string.Empty;
         string lastSourceDirectory;
-        string lastStatus;
+        string outputKind;
         string outputRoot;
         string outputFolder;
         string timestampedPath;
@@ -36,7 +36,7 @@ namespace PSTConverterWizard
         string processArguments;
         string exchangeFolderPath;
         string currentFileName;
-        string TempPSTExportDBPath;
+        string contactsNotesDbPath;
         string imapUserName;
         string imapPassword;
         string strCurrentFolderLabel;
@@ -61,7 +61,7 @@ namespace PSTConverterWizard
         PdfVision pdfConverter;
         NotesSession notesSession;
         NotesDatabase MainNotesDb;
-        NotesDatabase currentNotesDocument;
+        NotesDatabase contactsNotesDb;
         IEWSClient Client;
         ExchangeMailboxInfo mailboxInfo;
         ExchangeFolderInfo exchangeTargetFolder;

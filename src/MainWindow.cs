@@ -32,9 +32,9 @@ namespace PSTConverterWizard
 
 			// If the source folder box is empty when page 3 is requested, the handler warns,
 			// renames the current tab caption and does not change the step.
-			bool emptyoutlookTextBox = (wizardStep + 1 == 3 &&
+			bool sourceFolderEmpty = (wizardStep + 1 == 3 &&
 			                            folderPathBox.Text.Length == 0);
-			if (emptyoutlookTextBox)
+			if (sourceFolderEmpty)
 			{
 				wizardTabs.SelectedTab.Text = LocalizedStrings.StringTable.GetString(1591);
 				string messageBox =
@@ -74,12 +74,12 @@ namespace PSTConverterWizard
 					{
 						string mailpath = path;
 						bool ispath = true;
-						bool ifnsf = false;
+						bool fileFound = false;
 						do
 						{
 							if (File.Exists(mailpath))
 							{
-								ifnsf = true;
+								fileFound = true;
 								break;
 							}
 							int indexofbackslash = mailpath.LastIndexOf('\\');
@@ -91,7 +91,7 @@ namespace PSTConverterWizard
 							mailpath = mailpath.Substring(0, indexofbackslash);
 						} while (ispath);
 
-						if (ifnsf)
+						if (fileFound)
 						{
 							bool ifexists = false;
 
@@ -180,10 +180,10 @@ namespace PSTConverterWizard
 								// with a warning.
 								if (outputPathBox.Text.Trim() != string.Empty)
 								{
-									// lastStatus picks between two sets of modes. This set creates
+									// outputKind picks between two sets of modes. This set creates
 									// the output folder first, except for mode 18, which builds
 									// its own folder below.
-									if (lastStatus == LocalizedStrings.StringTable.GetString(2095))
+									if (outputKind == LocalizedStrings.StringTable.GetString(2095))
 									{
 										if (!Directory.Exists(outputPathBox.Text) &&
 										    operationMode != 18)
@@ -330,7 +330,7 @@ namespace PSTConverterWizard
 
 										workerThread.Start();
 									}
-									else if (lastStatus == LocalizedStrings.StringTable.GetString(2376))
+									else if (outputKind == LocalizedStrings.StringTable.GetString(2376))
 									{
 										// This set holds only modes 4 and 16.
 										if (operationMode == 4)
@@ -453,15 +453,15 @@ namespace PSTConverterWizard
 		private void BuildSourceTree()
 		{
 			rootNode = new TreeNode(Environment.MachineName, 0, 0);
-			var rootrootRoomsDir = new TreeNode(folderPathBox.Text, 2, 2)
+			var sourceFolderNode = new TreeNode(folderPathBox.Text, 2, 2)
 			                       {
 				                       Tag = folderPathBox.Text
 					                       , Text = folderPathBox.Text
 			                       };
 			// The single text child makes the TreeView show the folder as expandable before its
 			// real contents are added.
-			rootrootRoomsDir.Nodes.Add(LocalizedStrings.StringTable.GetString(2802));
-			rootNode.Nodes.Add(rootrootRoomsDir);
+			sourceFolderNode.Nodes.Add(LocalizedStrings.StringTable.GetString(2802));
+			rootNode.Nodes.Add(sourceFolderNode);
 			// Invoke runs AddRootNode on the form's thread, so this method can be called from a
 			// background worker.
 			Invoke(new MethodInvoker(AddRootNode));
@@ -513,7 +513,7 @@ namespace PSTConverterWizard
 			base.Dispose(disposing);
 		}
 
-		#region FolderListindependentTest
+		#region Form Events
 
 		private void HandleFormLoad(object sender, EventArgs e)
 		{

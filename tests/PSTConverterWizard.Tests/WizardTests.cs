@@ -112,7 +112,7 @@ namespace PSTConverterWizard.Tests
                 h.Next();
                 h.ChooseDestination(4, dir + "/new.pst");
                 Assert.Equal((dir + "/new.pst").Replace('/', '\\'), h.Ui(() => h.Get<SaveFileDialog>("saveDialog").FileName));
-                Assert.Equal("2376", h.Get<string>("lastStatus"));
+                Assert.Equal("2376", h.Get<string>("outputKind"));
                 Assert.True(h.Ui(() => Control<CheckBox>(h, "splitBySizeCheckBox").Enabled && !Control<ComboBox>(h, "sourceCombo").Enabled));
 
                 h.ChooseDestination(15, null);
