@@ -222,7 +222,6 @@ namespace PSTConverterWizard
             {
                 String FileString = String.Empty;
                 String dominoVersion = String.Empty;
-                String[] Items;
 
                 try
                 {
@@ -232,12 +231,12 @@ namespace PSTConverterWizard
                     // the catch below. That catch shows a message, re-enables the form and returns
                     // before any file is read.
                     notesSession = new Domino.NotesSessionClass();
-                    ((Domino.ISession)notesSession).Initialize("");
+                    notesSession.Initialize("");
 
                     // One table string is removed from the version text and the result is cut to
                     // its first three characters. Two more table strings are then removed, and
                     // what remains goes into the template file name below.
-                    FileString = ((Domino.ISession)notesSession).NotesVersion;
+                    FileString = notesSession.NotesVersion;
                     FileString = FileString.Replace(StringTable.GetString(12742), "");
                     dominoVersion = FileString.Substring(0, 3);
 
@@ -249,11 +248,7 @@ namespace PSTConverterWizard
                 }
                 catch  // If we are here then Domino classes are not registered or Notes is not running
                 {
-                    Items = new String[1];
-
-                    Items[0] = StringTable.GetString(12762);
-
-                    FileString = String.Concat(Items);
+                    FileString = StringTable.GetString(12762);
 
                     TopMostMessageBox.Show(FileString, appCaption, MessageBoxButtons.OK);
                     resetStatus();
@@ -297,9 +292,9 @@ namespace PSTConverterWizard
                             // The template is opened with an empty server name and the new
                             // database is created from it with design inheritance turned on. A
                             // name from the string table is then given reader access.
-                            Domino.NotesDatabase tmpNotesDb = ((Domino.ISession)notesSession).GetDatabase("", SourceNSFFile, true);
-                            MainNotesDb = ((Domino.IDatabase)tmpNotesDb).CreateFromTemplate("", DestDBName, true, 0);
-                            ((Domino.IDatabase)MainNotesDb).GrantAccess(StringTable.GetString(12949), Domino.ACLLEVEL.ACLLEVEL_READER);
+                            Domino.NotesDatabase tmpNotesDb = notesSession.GetDatabase("", SourceNSFFile, true);
+                            MainNotesDb = tmpNotesDb.CreateFromTemplate("", DestDBName, true, 0);
+                            MainNotesDb.GrantAccess(StringTable.GetString(12949), Domino.ACLLEVEL.ACLLEVEL_READER);
 
                             // Open the PST File
                             ps = PersonalStorage.FromFile(sourcePstFiles[n].ToString());
@@ -329,11 +324,7 @@ namespace PSTConverterWizard
                             // A failure while creating the database or reading the archive ends
                             // the whole loop, not just this file. The report after the loop still
                             // follows.
-                            Items = new String[1];
-                            Items[0] = StringTable.GetString(12964);
-
-                            String FullString = String.Concat(Items);
-                            TopMostMessageBox.Show(FullString, appCaption, MessageBoxButtons.OK);
+                            TopMostMessageBox.Show(StringTable.GetString(12964), appCaption, MessageBoxButtons.OK);
                             break;
                         }
                     }

@@ -16,15 +16,13 @@ namespace Domino
     public enum MIME_ENCODING { ENC_IDENTITY_8BIT }
     public enum EMBED_TYPE { EMBED_ATTACHMENT }
 
-    public interface ISession
+    public interface NotesSession
     {
         void Initialize(string password);
         string NotesVersion { get; }
         NotesDatabase GetDatabase(string server, string dbfile, bool createOnFail);
         NotesStream CreateStream();
     }
-
-    public interface NotesSession : ISession { }
 
     public class NotesSessionClass : NotesSession
     {
@@ -35,14 +33,7 @@ namespace Domino
         public NotesStream CreateStream() { return new NotesStream(); }
     }
 
-    public interface IDatabase
-    {
-        NotesDatabase CreateFromTemplate(string server, string dbfile, bool inherit, int maxsize);
-        void GrantAccess(string name, ACLLEVEL level);
-        NotesDocument CreateDocument();
-    }
-
-    public class NotesDatabase : IDatabase
+    public class NotesDatabase
     {
         readonly string path;
         readonly List<string[]> acl = new List<string[]>();
