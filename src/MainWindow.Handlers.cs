@@ -31,13 +31,13 @@ namespace PSTConverterWizard
             {
                 sourcePstFiles.Clear();
 
-                FolderSelectDialog fsd0 = new FolderSelectDialog();
+                FolderSelectDialog folderDialog = new FolderSelectDialog();
 
-                if (fsd0.ShowDialog(Handle))
+                if (folderDialog.ShowDialog(Handle))
                 {
-                    folderPathBox.Text = fsd0.FileName;
+                    folderPathBox.Text = folderDialog.FileName;
                     filesChosen = false;
-                    strSourceDirectory = fsd0.FileName;
+                    strSourceDirectory = folderDialog.FileName;
                 }
 
             }

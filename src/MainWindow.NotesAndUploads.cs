@@ -38,13 +38,13 @@ namespace PSTConverterWizard
             // overwritten below with a time-stamped folder name.
             outputPathBox.Text = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
             saveDialog.InitialDirectory = outputPathBox.Text;
-            String filesCon = null;
-            DateTime dnt = DateTime.Now;
+            String timeText = null;
+            DateTime now = DateTime.Now;
             // The current time is formatted with a pattern from the string table, so runs started
             // at different times get different folder names.
-            filesCon = dnt.ToString(StringTable.GetString(2062));
+            timeText = now.ToString(StringTable.GetString(2062));
             String filePathString = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
-            filePathString += String.Concat(StringTable.GetString(9007), filesCon);
+            filePathString += String.Concat(StringTable.GetString(9007), timeText);
             outputPathBox.Text = filePathString;
             outputKind = StringTable.GetString(2095);
             createSubfolderCheckBox.Enabled = true;

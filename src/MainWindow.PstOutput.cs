@@ -534,7 +534,7 @@ namespace PSTConverterWizard
         /// state, reminder file, two unquoted empty columns, billing, first category, location and
         /// mileage. A field that throws becomes an empty quoted field.
         /// </summary>
-        private string BuildCalendarRow(MapiCalendar currentMessage)
+        private string BuildCalendarRow(MapiCalendar calendar)
         {
             string sData = string.Empty;
 
@@ -545,7 +545,7 @@ namespace PSTConverterWizard
                
                 try
                 {
-                    sData = sData + strAppend + currentMessage.Subject?.Replace("\"", "\"\"") + strAppend + Splitter;
+                    sData = sData + strAppend + calendar.Subject?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
                 {
@@ -555,7 +555,7 @@ namespace PSTConverterWizard
                 {
                     // Convert.ToDateTime normalises the value before it is formatted with the
                     // current culture; a conversion failure leaves the field empty.
-                    DateTime dtValue = Convert.ToDateTime(currentMessage.StartDate);
+                    DateTime dtValue = Convert.ToDateTime(calendar.StartDate);
                     sData = sData + strAppend + dtValue.ToString() + strAppend + Splitter;
                 }
                 catch
@@ -564,7 +564,7 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    DateTime dtValue = Convert.ToDateTime(currentMessage.EndDate);
+                    DateTime dtValue = Convert.ToDateTime(calendar.EndDate);
                     sData = sData + strAppend + dtValue.ToString() + strAppend + Splitter;
                 }
                 catch
@@ -573,7 +573,7 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    bool value= currentMessage.IsAllDay;
+                    bool value= calendar.IsAllDay;
                     sData = sData + strAppend + value.ToString() + strAppend + Splitter;
                 }
                 catch
@@ -582,7 +582,7 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    bool value = currentMessage.ReminderSet;
+                    bool value = calendar.ReminderSet;
                     // The reminder column holds Set or None rather than True or False.
                     if (value == true)
                     {
@@ -599,7 +599,7 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    string value = currentMessage.ReminderFileParameter;
+                    string value = calendar.ReminderFileParameter;
                     sData = sData + strAppend + value?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
@@ -612,7 +612,7 @@ namespace PSTConverterWizard
                 sData = sData + Splitter;
                 try
                 {
-                    string value = currentMessage.Billing;
+                    string value = calendar.Billing;
                     sData = sData + strAppend + value?.Replace("\"", "\"\"") + strAppend + Splitter;
 
                 }
@@ -622,7 +622,7 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    String[] saValue = currentMessage.Categories;
+                    String[] saValue = calendar.Categories;
                     // Only the first category is written. A null or empty array throws here and
                     // gives an empty field.
                     sData = sData + strAppend + saValue[0]?.Replace("\"", "\"\"") + strAppend + Splitter;
@@ -634,7 +634,7 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    string value = currentMessage.Location;
+                    string value = calendar.Location;
                     sData = sData + strAppend + value?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
@@ -643,7 +643,7 @@ namespace PSTConverterWizard
                 }
                 try
                 {
-                    string value = currentMessage.Mileage;
+                    string value = calendar.Mileage;
                     sData = sData + strAppend + value?.Replace("\"", "\"\"") + strAppend + Splitter;
                 }
                 catch
