@@ -190,7 +190,7 @@ namespace PSTConverterWizard
                             }
                         }
 
-                        //Read mbox file and load into collection
+                        // Open the source store
                         currentSourcePath = sourcePstFiles[i].ToString();
                       
                         sourcePst = PersonalStorage.FromFile(sourcePstFiles[i].ToString());

@@ -67,8 +67,8 @@ namespace PSTConverterWizard
 					ListSelectedPath = lststrSelectedPath;
 
 					// Each ticked path is trimmed from the right at backslashes until it names an
-					// existing file. For example, "C:\Mail\a.mbox\Inbox\Sub" becomes
-					// "C:\Mail\a.mbox\Inbox", then "C:\Mail\a.mbox", which exists and is recorded.
+					// existing file. For example, "C:\Mail\a.pst\Inbox\Sub" becomes
+					// "C:\Mail\a.pst\Inbox", then "C:\Mail\a.pst", which exists and is recorded.
 					// A path that runs out of backslashes without matching a file is dropped.
 					foreach (string path in ListSelectedPath)
 					{
