@@ -1,12 +1,12 @@
 /*
  * Runs one PST export per output mode, using eight methods that share the same loop. Each method
- * walks sourcePstFiles in order and opens each file as an Aspose PersonalStorage. It passes the root
- * folder to ReadFolderStructure with the method's own mode number and a destination folder, then
- * disposes the storage. Form fields carry the shared state: isCancelled stops the loop between
+ * walks sourcePstFiles in order and opens each file as an Aspose PersonalStorage. It passes the
+ * root folder to ReadFolderStructure with the method's own mode number and a destination folder,
+ * then disposes the storage. Form fields carry the shared state: isCancelled stops the loop between
  * files, and a true conversionActive after a file makes the method clear the output folder, set
  * outputDeleted and start over from the first file. A pass that ends with conversionActive false
- * shows a result message, an optional second notice, and then launches the destination folder if
- * it exists.
+ * shows a result message, an optional second notice, and then launches the destination folder if it
+ * exists.
  */
 using Aspose.Email.Storage.Pst;
 using Aspose.Email.Mail;
@@ -185,8 +185,8 @@ namespace PSTConverterWizard
 			}
 		}
 		/// <summary>
-		/// Runs the same per-file export and restart cycle as ExportPstToEmlWithSize, passing mode 17 to
-		/// the folder walk.
+		/// Runs the same per-file export and restart cycle as ExportPstToEmlWithSize, passing
+		/// mode 17 to the folder walk.
 		/// </summary>
 		private void ExportPstToICalendar()
 		{

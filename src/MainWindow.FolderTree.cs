@@ -1,12 +1,12 @@
 /*
  * Fills a tree view from Outlook storage files and wires the wizard's form events: closing, the
  * desktop output option, running the result helper and opening the website. FillTree runs off the
- * UI thread and adds every node through folderTree.Invoke(AddTreeNode). AddTreeNode stores the new node in the
- * shared lastAddedNode field, which callers read right after Invoke returns. Folder mode walks
- * directories through ScanDirectory, while file mode loads each selected file. Both modes hand
- * each opened PersonalStorage to MakeTreeViewMenu, which recurses through its folders and places
- * each label with BuildFolderPath. A set confirmed field stops the scanning and folder recursion
- * early.
+ * UI thread and adds every node through folderTree.Invoke(AddTreeNode). AddTreeNode stores the new
+ * node in the shared lastAddedNode field, which callers read right after Invoke returns. Folder
+ * mode walks directories through ScanDirectory, while file mode loads each selected file. Both
+ * modes hand each opened PersonalStorage to MakeTreeViewMenu, which recurses through its folders
+ * and places each label with BuildFolderPath. A set confirmed field stops the scanning and folder
+ * recursion early.
  */
 using System;
 using System.Collections.Generic;
@@ -217,8 +217,8 @@ namespace PSTConverterWizard
                             folderName = sPath1.ToString().Substring(pos + 1);
                         }
                         folderTree.Invoke(new Add(AddTreeNode), new object[] { parentNode, folderName, 19, 20 });
-                        // Reads the node that AddTreeNode just stored, which is only valid because Invoke
-                        // returned after AddTreeNode ran.
+                        // Reads the node that AddTreeNode just stored, which is only valid because
+                        // Invoke returned after AddTreeNode ran.
                         TreeNode node1 = lastAddedNode;
                         PersonalStorage thePst = null;
                         try

@@ -1,7 +1,7 @@
 /*
  * Drives the wizard's buttons and starts the conversion. Next moves through the tab pages and
- * checks each page before moving on: page 3 needs a source folder and rebuilds the tree, and page
- * 4 turns the ticked tree nodes into a list of distinct mailbox files in sourcePstFiles. From page 5
+ * checks each page before moving on: page 3 needs a source folder and rebuilds the tree, and page 4
+ * turns the ticked tree nodes into a list of distinct mailbox files in sourcePstFiles. From page 5
  * on, Next either starts a worker picked by operationMode or, while one runs, asks whether to
  * cancel. The state shared by these handlers is wizardStep, workerThread, isCancelled and the text
  * of actionButton. That text also serves as the running flag that decides which of the two actions
